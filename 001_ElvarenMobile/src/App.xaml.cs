@@ -1,0 +1,197 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Globalization;
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
+using Prism.DryIoc;
+using Prism.Ioc;
+using Prism.Events;
+using Prism.Navigation;
+using Prism;
+using MonkeyCache.SQLite;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Elvaren.Mobile.Services.Abstract;
+using Elvaren.Mobile.Helpers;
+using Elvaren.Mobile.Extensions;
+using Elvaren.Mobile.Resources;
+
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
+namespace Elvaren.Mobile
+{
+    public partial class App : PrismApplicationBase
+    {
+        public const string LogTag = "Elvaren.Mobile";
+        private IEventAggregator _eventAggregator;
+
+        public App()
+            : this(null)
+        {
+        }
+
+        public App(IPlatformInitializer initializer)
+            : base(initializer)
+        { }
+
+        protected override async void OnInitialized()
+        {
+            InitializeComponent();
+            BrandingSelector.LoadStyles();
+            Thread.CurrentThread.CurrentUICulture = CultureInfo.InstalledUICulture;
+            Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
+            // The light theme is forced only when the OS reports no theme. Otherwise the device
+            // theme applies.
+            if (Current.RequestedTheme == OSAppTheme.Unspecified)
+            {
+                Current.UserAppTheme = OSAppTheme.Light;
+            }
+
+            InitializeAppCenter();
+
+            await Navigate();
+        }
+
+        protected override IContainerExtension CreateContainerExtension()
+        {
+            var container = new DryIocContainerExtension();
+            // This registers the container with ContainerLocator, so the locator and the
+            // application use the same instance.
+            ContainerLocator.SetContainerExtension(() => container);
+            return ContainerLocator.Current;
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            // Connectivity is subscribed on resume and unsubscribed on sleep, so no network
+            // messages are broadcast while the app is in the background.
+            Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
+        }
+
+        protected override void OnSleep()
+        {
+            base.OnSleep();
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            // This removes expired cache entries each time the app goes to sleep.
+            Barrel.Current.EmptyExpired();
+        }
+
+        private async Task Navigate()
+        {
+            INavigationResult result;
+            // The route opens the main menu, then a navigation page holding the configured main
+            // page.
+            var mainPageRoute = $"{nameof(Views.MainMenuPage)}/NavigationPage/{GlobalSettings.Instance.MainPage}";
+
+            if (GlobalSettings.Instance.SkipLoginFlow)
+            {
+                result = await NavigationService.NavigateAsync(mainPageRoute, ("ShouldRestoreState", true));
+            }
+            else if (ApplicationHelper.IsAuthenticated())
+            {
+                result = await NavigationService.NavigateAsync(mainPageRoute, ("ShouldRestoreState", true));
+            }
+            else
+            {
+                result = await NavigationService.NavigateAsync($"{nameof(Views.LoginPage)}");
+            }
+
+            // Only failed navigations are sent to App Center.
+            if (result != null)
+            {
+                if (!result.Success)
+                {
+                    await AppCenterHelper.TrackErrorAsync(result.Exception);
+                }
+            }
+        }
+
+        private void InitializeAppCenter()
+        {
+            // This keeps App Center from being started a second time if initialization runs again.
+            if (AppCenter.Configured)
+            {
+                return;
+            }
+
+            Crashes.SendingErrorReport += SendingErrorReportHandler;
+            Crashes.SentErrorReport += SentErrorReportHandler;
+            Crashes.FailedToSendErrorReport += FailedToSendErrorReportHandler;
+            Crashes.ShouldAwaitUserConfirmation = ConfirmationHandler;
+            AppCenter.Start("android=<android-app-secret>;ios=<ios-app-secret>;", typeof(Analytics), typeof(Crashes));
+        }
+        private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
+        {
+            // The event aggregator is resolved from the container on the first change and then
+            // reused.
+            if (_eventAggregator is null)
+            {
+                _eventAggregator = Container.Resolve<IEventAggregator>();
+            }
+
+            _eventAggregator.BroadcastMessage(e.NetworkAccess.GetMessage());
+        }
+
+        /// <summary>
+        /// Returning true tells App Center to hold crash reports until NotifyUserConfirmation is
+        /// called with the user's choice from the action sheet.
+        /// </summary>
+        public bool ConfirmationHandler()
+        {
+            try
+            {
+                // The callback can run off the UI thread, and the dialog has to be shown on the
+                // main thread.
+                MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    Current.MainPage
+                            .DisplayActionSheet(AppResources.CrashesReportDialog, null, null, AppResources.CrashesSend, AppResources.CrashesAlwaysSend, AppResources.CrashesDontSend)
+                            .ContinueWith((arg) =>
+                            {
+                                var answer = arg.Result;
+                                var userConfirmation = UserConfirmation.AlwaysSend;
+                                if (answer == AppResources.CrashesSend)
+                                {
+                                    userConfirmation = UserConfirmation.Send;
+                                }
+                                else if (answer == AppResources.CrashesAlwaysSend)
+                                {
+                                    userConfirmation = UserConfirmation.AlwaysSend;
+                                }
+                                else
+                                {
+                                    // Any other answer, including no choice at all, is treated as
+                                    // a refusal to send.
+                                    userConfirmation = UserConfirmation.DontSend;
+                                }
+
+                                AppCenterLog.Debug(LogTag, "User selected confirmation option: " + answer);
+                                Crashes.NotifyUserConfirmation(userConfirmation);
+                            });
+                });
+            }
+            catch (Exception)
+            {
+            }
+
+            return true;
+        }
+
+        private void SendingErrorReportHandler(object sender, SendingErrorReportEventArgs e)
+        {
+            AppCenterLog.Info(LogTag, "Sending error report");
+        }
+
+        private void SentErrorReportHandler(object sender, SentErrorReportEventArgs e)
+        {
+            AppCenterLog.Info(LogTag, "Sent error report");
+        }
+
+        private void FailedToSendErrorReportHandler(object sender, FailedToSendErrorReportEventArgs e)
+        {
+            AppCenterLog.Info(LogTag, "Failed to send error report");
+        }
+    }
+}

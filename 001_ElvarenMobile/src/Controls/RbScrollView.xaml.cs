@@ -1,0 +1,37 @@
+using System;
+using Elvaren.Mobile.Controls.Components.Base;
+using Xamarin.Forms;
+
+namespace Elvaren.Mobile.Controls
+{
+    public class RbScrollView : ScrollView
+    {
+        public BaseComponent ScrollToItem
+        {
+            get => (BaseComponent)GetValue(ScrollToItemProperty);
+            set => SetValue(ScrollToItemProperty, value);
+        }
+
+        public static readonly BindableProperty ScrollToItemProperty =
+            BindableProperty.Create(nameof(ScrollToItem), typeof(BaseComponent), typeof(RbScrollView), null, BindingMode.OneWay, propertyChanged: OnRequestedIndexChanged);
+
+        /// <summary>
+        /// Runs on every change of ScrollToItem, including a change to null; with OneWay binding
+        /// the view never writes the value back.
+        /// </summary>
+        private static async void OnRequestedIndexChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (!(bindable is RbScrollView scrollView))
+            {
+                return;
+            }
+
+            await scrollView.ScrollToAsync(scrollView, ScrollToPosition.MakeVisible, true);
+        }
+
+        public RbScrollView()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Globalization;
+using Elvaren.Mobile.Common;
+using Elvaren.Mobile.Helpers;
+using Elvaren.Mobile.Models;
+using Xamarin.Forms;
+
+namespace Elvaren.Mobile.Converters
+{
+    public class ButtonStyleConverter : IValueConverter
+    {
+        /// <summary>
+        /// The kind of result depends on the input. Button style for a model or list, colour for an
+        /// operation mode; the fallback is always the primary button style.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is TransactionEventTypeModel eventTypeModel)
+            {
+                return eventTypeModel.Mode switch
+                {
+                    OperationMode.Update => AppResourceHelper.SecondaryButtonStyle,
+                    OperationMode.Cancel => AppResourceHelper.ErrorColor,
+                    OperationMode.Complete => AppResourceHelper.SuccessColor,
+                    _ => AppResourceHelper.PrimaryButtonStyle,
+                };
+            }
+            if (value is OperationMode operationMode)
+            {
+                return operationMode switch
+                {
+                    OperationMode.Update => Application.Current.RequestedTheme == OSAppTheme.Dark
+                        ? AppResourceHelper.PrimaryColor
+                        : AppResourceHelper.SecondaryColor,
+                    OperationMode.Start or
+                        OperationMode.Cancel or
+                        OperationMode.Complete => Color.White,
+                    _ => AppResourceHelper.PrimaryButtonStyle,
+                };
+            }
+            if (value is TransactionListModel)
+            {
+                return AppResourceHelper.SecondaryButtonStyle;
+            }
+
+            return AppResourceHelper.PrimaryButtonStyle;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return null;
+        }
+    }
+}

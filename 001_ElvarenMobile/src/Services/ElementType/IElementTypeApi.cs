@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+using Refit;
+
+using Elvaren.Mobile.Models;
+using Elvaren.Mobile.Services.Base;
+
+namespace Elvaren.Mobile.Services.ElementType
+{
+    public interface IElementTypeApi : IBaseApi
+    {
+        #region GET
+
+        /// <summary>
+        /// Paths are relative to the client's BaseAddress.
+        /// </summary>
+        [Get("/{id}")]
+        Task<ApiResponse<ElementTypeModel>> GetById(string id);
+
+        /// <summary>
+        /// Returns the full model type rather than the base type.
+        /// </summary>
+        [Get("/{id}/full")]
+        Task<ApiResponse<ElementTypeFullModel>> GetByIdFull(string id);
+
+        [Get("/all")]
+        Task<ApiResponse<IEnumerable<ElementTypeModel>>> GetAll();
+
+        #endregion
+    }
+}
