@@ -1,0 +1,176 @@
+// Stand-in for the Microsoft.AppCenter, Microsoft.AppCenter.Analytics and Microsoft.AppCenter.Crashes packages,
+// which are not served here. Nothing leaves the machine: events, errors and the user's crash-report choice are
+// recorded in public static lists for the host and the tests. A crash report is pending when the environment
+// variable ELVAREN_PENDING_CRASH is set or Crashes.HasPendingReport is set to true.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading.Tasks;
+
+namespace Microsoft.AppCenter
+{
+    public static class AppCenter
+    {
+        public static bool Configured { get; private set; }
+
+        public static void Start(string appSecret, params Type[] services)
+        {
+            Configured = true;
+
+            if (Array.IndexOf(services, typeof(Crashes.Crashes)) >= 0)
+            {
+                Crashes.Crashes.ProcessPendingReport();
+            }
+        }
+    }
+
+    public static class AppCenterLog
+    {
+        public static void Debug(string tag, string message) => Trace.WriteLine($"{tag}: {message}", "Debug");
+
+        public static void Info(string tag, string message) => Trace.WriteLine($"{tag}: {message}", "Info");
+    }
+}
+
+namespace Microsoft.AppCenter.Analytics
+{
+    public static class Analytics
+    {
+        private static bool _enabled = true;
+
+        public static List<(string Name, IDictionary<string, string> Properties)> TrackedEvents { get; } = new List<(string, IDictionary<string, string>)>();
+
+        public static Task<bool> IsEnabledAsync() => Task.FromResult(_enabled);
+
+        public static Task SetEnabledAsync(bool enabled)
+        {
+            _enabled = enabled;
+            return Task.CompletedTask;
+        }
+
+        public static void TrackEvent(string name, IDictionary<string, string> properties = null)
+        {
+            if (!_enabled)
+            {
+                return;
+            }
+
+            lock (TrackedEvents)
+            {
+                TrackedEvents.Add((name, properties));
+            }
+        }
+    }
+}
+
+namespace Microsoft.AppCenter.Crashes
+{
+    public enum UserConfirmation
+    {
+        DontSend,
+        Send,
+        AlwaysSend
+    }
+
+    public delegate bool ShouldAwaitUserConfirmationCallback();
+
+    public delegate void SendingErrorReportEventHandler(object sender, SendingErrorReportEventArgs e);
+
+    public delegate void SentErrorReportEventHandler(object sender, SentErrorReportEventArgs e);
+
+    public delegate void FailedToSendErrorReportEventHandler(object sender, FailedToSendErrorReportEventArgs e);
+
+    public class SendingErrorReportEventArgs : EventArgs
+    {
+    }
+
+    public class SentErrorReportEventArgs : EventArgs
+    {
+    }
+
+    public class FailedToSendErrorReportEventArgs : EventArgs
+    {
+    }
+
+    public static class Crashes
+    {
+        private static bool _enabled = true;
+
+        public static event SendingErrorReportEventHandler SendingErrorReport;
+        public static event SentErrorReportEventHandler SentErrorReport;
+#pragma warning disable CS0067 // nothing fails to send here
+        public static event FailedToSendErrorReportEventHandler FailedToSendErrorReport;
+#pragma warning restore CS0067
+
+        public static ShouldAwaitUserConfirmationCallback ShouldAwaitUserConfirmation { get; set; }
+
+        public static bool HasPendingReport { get; set; } = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ELVAREN_PENDING_CRASH"));
+
+        public static UserConfirmation? LastUserConfirmation { get; private set; }
+
+        /// <summary>Reports sent so far (the pending report once the user lets it go).</summary>
+        public static int SentReports { get; private set; }
+
+        public static List<(Exception Exception, IDictionary<string, string> Properties)> TrackedErrors { get; } = new List<(Exception, IDictionary<string, string>)>();
+
+        public static Task<bool> IsEnabledAsync() => Task.FromResult(_enabled);
+
+        public static Task SetEnabledAsync(bool enabled)
+        {
+            _enabled = enabled;
+            return Task.CompletedTask;
+        }
+
+        public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
+        {
+            if (!_enabled)
+            {
+                return;
+            }
+
+            lock (TrackedErrors)
+            {
+                TrackedErrors.Add((exception, properties));
+            }
+        }
+
+        public static void NotifyUserConfirmation(UserConfirmation userConfirmation)
+        {
+            LastUserConfirmation = userConfirmation;
+
+            if (!HasPendingReport)
+            {
+                return;
+            }
+
+            HasPendingReport = false;
+
+            if (userConfirmation != UserConfirmation.DontSend)
+            {
+                SendReport();
+            }
+        }
+
+        internal static void ProcessPendingReport()
+        {
+            if (!_enabled || !HasPendingReport)
+            {
+                return;
+            }
+
+            // Without a callback, or when it says not to wait, the report goes at once.
+            if (ShouldAwaitUserConfirmation?.Invoke() != true)
+            {
+                HasPendingReport = false;
+                SendReport();
+            }
+        }
+
+        private static void SendReport()
+        {
+            SendingErrorReport?.Invoke(null, new SendingErrorReportEventArgs());
+            SentReports++;
+            SentErrorReport?.Invoke(null, new SentErrorReportEventArgs());
+        }
+    }
+}
