@@ -36,7 +36,12 @@ namespace Elvaren.Mobile.Models
         public IEnumerable<ColorSelectOptionModel> Options { get; set; }
 
         /// <summary>
-        /// The children of a Group.
+        /// The type of the records of a Collection.
+        /// </summary>
+        public string RecordTypeId { get; set; }
+
+        /// <summary>
+        /// The children of a Group (the record properties of a Collection).
         /// </summary>
         public IEnumerable<DataPropertyTypeModel> DataPropertyTypes { get; set; } = Enumerable.Empty<DataPropertyTypeModel>();
 

@@ -1,0 +1,6 @@
+namespace Elvaren.Mobile.Services.Records
+{
+    public interface IRecordService
+    {
+    }
+}
