@@ -49,16 +49,17 @@ namespace Xamarin.Essentials
     {
         public static bool IsMainThread => DeviceHost.MainContext == null || SynchronizationContext.Current == DeviceHost.MainContext;
 
-        /// <summary>Runs the action at once on the main thread, else posts it there.</summary>
+        /// <summary>Posts the action to DeviceHost.MainContext (without one it runs at once).</summary>
         public static void BeginInvokeOnMainThread(Action action)
         {
-            if (IsMainThread)
+            var context = DeviceHost.MainContext;
+            if (context == null)
             {
                 action();
             }
             else
             {
-                DeviceHost.MainContext.Post(_ => action(), null);
+                context.Post(_ => action(), null);
             }
         }
 
@@ -71,13 +72,8 @@ namespace Xamarin.Essentials
 
         public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
         {
-            if (IsMainThread)
-            {
-                return funcTask();
-            }
-
             var completion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            DeviceHost.MainContext.Post(async _ =>
+            BeginInvokeOnMainThread(async () =>
             {
                 try
                 {
@@ -88,7 +84,7 @@ namespace Xamarin.Essentials
                 {
                     completion.SetException(ex);
                 }
-            }, null);
+            });
             return completion.Task;
         }
     }
