@@ -332,7 +332,6 @@ namespace Prism.Navigation
 
         private async Task NavigateAbsolute(Queue<string> segments, INavigationParameters parameters)
         {
-            var before = Screen.Visible();
             var left = Screen.TopPage();
             var removed = Screen.PopupsAndModals();
             var created = new List<Page>();
@@ -347,7 +346,6 @@ namespace Prism.Navigation
 
             removed.AddRange(Screen.AllPages(application.MainPage));
             application.MainPage = root;
-            Screen.Transition(before);
             Screen.Notify(left, removed, created, parameters);
 
             if (segments.Count > 0)
@@ -358,7 +356,6 @@ namespace Prism.Navigation
 
         private async Task NavigateRelative(Page source, Queue<string> segments, INavigationParameters parameters, bool? useModalNavigation)
         {
-            var before = Screen.Visible();
             var left = Screen.TopPage();
             var removed = new List<Page>();
 
@@ -446,7 +443,6 @@ namespace Prism.Navigation
                 removed.Add(page);
             }
 
-            Screen.Transition(before);
             Screen.Notify(left, removed, created, parameters);
 
             if (segments.Count > 0)
@@ -458,7 +454,6 @@ namespace Prism.Navigation
         private async Task GoBack(INavigationParameters parameters)
         {
             var source = _page ?? Screen.TopPage() ?? throw new InvalidOperationException("No page is shown.");
-            var before = Screen.Visible();
             var navigation = Application.Current.MainPage.Navigation;
             var navigationPage = source as NavigationPage ?? source.Parent as NavigationPage;
             Page removedRoot;
@@ -483,7 +478,6 @@ namespace Prism.Navigation
                 throw new InvalidOperationException("There is no page to go back to.");
             }
 
-            Screen.Transition(before);
             var removed = Screen.AllPages(removedRoot);
             Screen.Notify(Screen.Leaf(removedRoot), removed, new[] { Screen.TopPage() }, parameters);
         }
@@ -598,14 +592,6 @@ namespace Prism.Navigation
             }
         }
 
-        /// <summary>The pages shown below the popups, outermost first.</summary>
-        public static List<Page> Visible()
-        {
-            var pages = new List<Page>();
-            AddVisible(Root(), pages);
-            return pages;
-        }
-
         /// <summary>All pages inside <paramref name="page"/>, innermost first.</summary>
         public static List<Page> AllPages(Page page)
         {
@@ -650,21 +636,6 @@ namespace Prism.Navigation
             return pages;
         }
 
-        /// <summary>Raises Disappearing on the pages no longer shown and Appearing on those shown now.</summary>
-        public static void Transition(List<Page> before)
-        {
-            var after = Visible();
-            foreach (var page in before.Except(after).Reverse())
-            {
-                page.SendDisappearing();
-            }
-
-            foreach (var page in after)
-            {
-                page.SendAppearing();
-            }
-        }
-
         public static async Task Initialize(Page page, INavigationParameters parameters)
         {
             foreach (var target in Targets(page))
@@ -706,35 +677,14 @@ namespace Prism.Navigation
             }
         }
 
+        /// <summary>The page and its own view model (not one inherited from the page holding it).</summary>
         private static IEnumerable<object> Targets(Page page)
         {
             yield return page;
-            if (page.BindingContext != null && page.BindingContext != page)
+            var viewModel = page.BindingContext;
+            if (viewModel != null && viewModel != page && viewModel != (page.Parent as BindableObject)?.BindingContext)
             {
-                yield return page.BindingContext;
-            }
-        }
-
-        private static void AddVisible(Page page, List<Page> pages)
-        {
-            if (page == null)
-            {
-                return;
-            }
-
-            pages.Add(page);
-            switch (page)
-            {
-                case FlyoutPage flyout:
-                    AddVisible(flyout.Flyout, pages);
-                    AddVisible(flyout.Detail, pages);
-                    break;
-                case NavigationPage navigationPage:
-                    AddVisible(navigationPage.CurrentPage, pages);
-                    break;
-                case TabbedPage tabbedPage:
-                    AddVisible(tabbedPage.CurrentPage, pages);
-                    break;
+                yield return viewModel;
             }
         }
     }
@@ -771,9 +721,11 @@ namespace Prism.Services
             return Top().DisplayActionSheet(title, cancelButton, destroyButton, otherButtons);
         }
 
+        /// <summary>The top page; a popup the platform has not taken up yet hands over to the page below.</summary>
         private static Page Top()
         {
-            return Screen.TopPage() ?? throw new InvalidOperationException("No page is shown.");
+            var page = Screen.TopPage() ?? throw new InvalidOperationException("No page is shown.");
+            return page.IsPlatformEnabled ? page : Screen.Leaf(Screen.Root()) ?? page;
         }
     }
 }
