@@ -23,8 +23,7 @@ namespace Elvaren.Mobile.Services.Base
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             }
 
-            var tenant = Preferences.Get(StorageKeys.Tenant, null);
-            request.Headers.TryAddWithoutValidation(TenantHeader, string.IsNullOrEmpty(tenant) ? GlobalSettings.Instance.TenantKey : tenant);
+            request.Headers.TryAddWithoutValidation(TenantHeader, new SettingsService().GetTenantKey());
 
             return await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
         }

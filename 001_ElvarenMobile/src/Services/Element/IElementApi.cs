@@ -16,28 +16,28 @@ namespace Elvaren.Mobile.Services.Element
         /// Paths are relative to the client's BaseAddress.
         /// </summary>
         [Get("/{id}")]
-        Task<ApiResponse<ElementModel>> GetById(string id);
+        Task<Elvaren.Mobile.Models.ApiResponse<ElementModel>> GetById(string id);
 
         [Get("/{id}/full")]
-        Task<ApiResponse<ElementModel>> GetByIdFull(string id);
+        Task<Elvaren.Mobile.Models.ApiResponse<ElementModel>> GetByIdFull(string id);
 
         /// <summary>
         /// The code is sent as the query string "?code=...".
         /// </summary>
         [Get("/code")]
-        Task<ApiResponse<ElementModel>> GetByCode([AliasAs("code")] string code);
+        Task<Elvaren.Mobile.Models.ApiResponse<ElementModel>> GetByCode([AliasAs("code")] string code);
 
         [Get("/open/code")]
-        Task<ApiResponse<ElementModel>> GetOpenByCode([AliasAs("code")] string code);
+        Task<Elvaren.Mobile.Models.ApiResponse<ElementModel>> GetOpenByCode([AliasAs("code")] string code);
 
         [Get("/list")]
-        Task<ApiResponse<IEnumerable<ElementModel>>> GetPagedList(int skip, int limit);
+        Task<Elvaren.Mobile.Models.ApiResponse<IEnumerable<ElementModel>>> GetPagedList(int skip, int limit);
 
         /// <summary>
         /// elementTypeId fills the route. The filter object is flattened into query parameters.
         /// </summary>
         [Get("/{elementTypeId}/typed")]
-        Task<ApiResponse<PaginatedItemsModel<ElementModel>>> GetFilteredList(TypeFilterParameters typeFilterParameters, string elementTypeId);
+        Task<Elvaren.Mobile.Models.ApiResponse<PaginatedItemsModel<ElementModel>>> GetFilteredList(TypeFilterParameters typeFilterParameters, string elementTypeId);
         #endregion
 
         #region CREATE\UPDATE
@@ -47,11 +47,11 @@ namespace Elvaren.Mobile.Services.Element
         /// </summary>
         [Multipart]
         [Post("/create")]
-        Task<ApiResponse<ElementModel>> Create(ApiRequest<ElementModel> apiRequest);
+        Task<Elvaren.Mobile.Models.ApiResponse<ElementModel>> Create(ApiRequest<ElementModel> apiRequest);
 
         [Multipart]
         [Patch("/{id}/update")]
-        Task<ApiResponse<ElementModel>> Update(string id, ApiRequest<ElementModel> apiRequest);
+        Task<Elvaren.Mobile.Models.ApiResponse<ElementModel>> Update(string id, ApiRequest<ElementModel> apiRequest);
 
         #endregion
     }

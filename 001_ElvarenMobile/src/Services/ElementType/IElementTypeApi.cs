@@ -16,16 +16,16 @@ namespace Elvaren.Mobile.Services.ElementType
         /// Paths are relative to the client's BaseAddress.
         /// </summary>
         [Get("/{id}")]
-        Task<ApiResponse<ElementTypeModel>> GetById(string id);
+        Task<Elvaren.Mobile.Models.ApiResponse<ElementTypeModel>> GetById(string id);
 
         /// <summary>
         /// Returns the full model type rather than the base type.
         /// </summary>
         [Get("/{id}/full")]
-        Task<ApiResponse<ElementTypeFullModel>> GetByIdFull(string id);
+        Task<Elvaren.Mobile.Models.ApiResponse<ElementTypeFullModel>> GetByIdFull(string id);
 
         [Get("/all")]
-        Task<ApiResponse<IEnumerable<ElementTypeModel>>> GetAll();
+        Task<Elvaren.Mobile.Models.ApiResponse<IEnumerable<ElementTypeModel>>> GetAll();
 
         #endregion
     }
