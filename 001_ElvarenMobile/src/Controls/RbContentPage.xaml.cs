@@ -21,7 +21,7 @@ namespace Elvaren.Mobile.Controls
             
             // Light theme uses WhiteSmoke on Android and transparent elsewhere; dark theme uses
             // DarkGray everywhere.
-            SetAppThemeColor(BackgroundColorProperty, DeviceInfo.Platform == DevicePlatform.Android ? Color.WhiteSmoke : Color.Transparent, Color.DarkGray);
+            this.SetAppThemeColor(BackgroundColorProperty, DeviceInfo.Platform == DevicePlatform.Android ? Color.WhiteSmoke : Color.Transparent, Color.DarkGray);
 
             _eventAggregator = eventAggregator;
             

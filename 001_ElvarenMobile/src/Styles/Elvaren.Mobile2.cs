@@ -3,7 +3,10 @@ using Xamarin.Forms;
 
 namespace Elvaren.Mobile.Styles {
     public partial class CommonStyle {
-        private sealed partial class nh {
+        private sealed partial class OverlayTemplateLoader {
+            internal object[] parentValues;
+            internal CommonStyle root;
+
             /// <summary>
             /// Layers stack in insertion order: gradient background, page content, busy cover. Each
             /// one fills the whole frame through proportional bounds (0,0,1,1).

@@ -11,8 +11,13 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace Elvaren.Mobile.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DataObjectDetailsPage : RbContentPage
     {
+        private DataObjectDetailsPage dataObjectDetails;
+        private Frame services;
+        private BottomSheetControl Sheet;
+
         [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void InitializeComponent()
         {
@@ -267,6 +272,179 @@ namespace Elvaren.Mobile.Views
             var serviceProvider = new XamlServiceProvider();
             serviceProvider.Add(typeof(IProvideValueTarget), new SimpleValueTargetProvider(new[] { target }, targetProperty, null));
             return ((IMarkupExtension<BindingBase>)appThemeBinding).ProvideValue(serviceProvider);
+        }
+
+        private DataTemplate CreateTransactionTypeTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var icon = new FontImageSource
+                {
+                    FontFamily = "MaterialFont",
+                    Size = 18
+                };
+                icon.SetBinding(FontImageSource.GlyphProperty, new Binding("Mode", converter: FindResource("TransactionModeIconConverter") as IValueConverter));
+                // White in dark theme; in light theme PrimaryColor, or Color.Default if that
+                // resource is missing or not a Color.
+                icon.SetAppThemeColor(FontImageSource.ColorProperty, Color.White, FindResource("PrimaryColor") is Color primary ? primary : Color.Default);
+
+                var button = new Button();
+                // Each item's BindingContext is the transaction type, so the command is read from
+                // the BindingContext of dataObjectDetails, and "." passes the tapped item itself
+                // as the parameter.
+                button.SetBinding(Button.CommandProperty, new Binding("BindingContext.TransactionTypeTappedCommand", source: dataObjectDetails));
+                button.SetBinding(Button.CommandParameterProperty, new Binding("."));
+                button.SetDynamicResource(VisualElement.StyleProperty, "PrimaryButtonStyle");
+                button.SetBinding(Button.TextProperty, new Binding("Name"));
+                button.ImageSource = icon;
+
+                // The wrapper adds vertical spacing between buttons.
+                return new ContentView
+                {
+                    Margin = new Thickness(0, 5),
+                    Content = button
+                };
+            });
+        }
+
+        /// <summary>
+        /// Looks in the page's own resources first, then the application's; returns null when
+        /// neither has the key.
+        /// </summary>
+        private object FindResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value;
+            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+                return value;
+            return null;
+        }
+
+        private DataTemplate CreatePrimaryEventTypeTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var icon = new FontImageSource
+                {
+                    FontFamily = "MaterialFont",
+                    Size = 18
+                };
+                icon.SetBinding(FontImageSource.GlyphProperty, new Binding("Mode", converter: FindResource("EventIconConverter") as IValueConverter));
+                icon.SetAppThemeColor(FontImageSource.ColorProperty, Color.White, FindResource("PrimaryColor") is Color primary ? primary : Color.Default);
+
+                var button = new Button();
+                button.SetBinding(Button.CommandProperty, new Binding("BindingContext.EventTypeTappedCommand", source: dataObjectDetails));
+                button.SetBinding(Button.CommandParameterProperty, new Binding("."));
+                button.SetDynamicResource(VisualElement.StyleProperty, "PrimaryButtonStyle");
+                button.SetBinding(Button.TextProperty, new Binding("Name"));
+                button.ImageSource = icon;
+
+                var container = new ContentView
+                {
+                    Margin = new Thickness(0, 5),
+                    Content = button
+                };
+                CompressedLayout.SetIsHeadless(container, true);
+                return container;
+            });
+        }
+
+        private DataTemplate CreateListItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var icon = new FontImageSource
+                {
+                    FontFamily = "MaterialFont",
+                    Glyph = "\uF279",
+                    Size = 18
+                };
+                // The first colour applies in light theme, the second in dark theme.
+                icon.SetAppThemeColor(
+                    FontImageSource.ColorProperty,
+                    (Color)GetStaticResource("SecondaryColor"),
+                    (Color)GetStaticResource("PrimaryColor"));
+
+                var button = new Button();
+                // The command lives on the page's view model, so the binding goes through the
+                // element named "dataObjectDetails" rather than the item, whose BindingContext is
+                // the list entry itself.
+                button.SetBinding(Button.CommandProperty, new Binding("BindingContext.ListTappedCommand", source: FindByName("dataObjectDetails")));
+                // Passes the tapped entry to the command so it knows which one to open.
+                button.SetBinding(Button.CommandParameterProperty, new Binding("."));
+                button.SetDynamicResource(VisualElement.StyleProperty, "SecondaryButtonStyle");
+                button.SetBinding(Button.TextProperty, new Binding("Name"));
+                button.ImageSource = icon;
+
+                var container = new ContentView
+                {
+                    Margin = new Thickness(0, 5),
+                    Content = button
+                };
+                // The wrapper only adds spacing, so it is flattened out of the native view tree.
+                CompressedLayout.SetIsHeadless(container, true);
+                return container;
+            });
+        }
+
+        private DataTemplate CreateNoResultTemplate()
+        {
+            return new DataTemplate(() => new Label
+            {
+                HorizontalTextAlignment = TextAlignment.Center,
+                Style = (Style)GetStaticResource("SmallTextStyle"),
+                Text = AppResources.NoResult
+            });
+        }
+
+        private object GetStaticResource(string key)
+        {
+            // Page-level resources win over application ones; a key missing from both makes the
+            // application lookup throw.
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+            {
+                return value;
+            }
+
+            return Application.Current.Resources[key];
+        }
+
+        /// <summary>
+        /// Builds a list's item (or empty) view when the list needs one, as XamlC's loaders do.
+        /// </summary>
+        private abstract class TemplateLoader
+        {
+            internal object[] parentValues;
+            internal DataObjectDetailsPage root;
+
+            internal object LoadDataTemplate() => CreateTemplate().CreateContent();
+
+            protected abstract DataTemplate CreateTemplate();
+        }
+
+        private sealed class TransactionTypeTemplateLoader : TemplateLoader
+        {
+            protected override DataTemplate CreateTemplate() => root.CreateTransactionTypeTemplate();
+        }
+
+        private sealed class PrimaryEventTypeTemplateLoader : TemplateLoader
+        {
+            protected override DataTemplate CreateTemplate() => root.CreatePrimaryEventTypeTemplate();
+        }
+
+        private sealed class PrimaryEventTypeEmptyTemplateLoader : TemplateLoader
+        {
+            protected override DataTemplate CreateTemplate() => root.CreateNoResultTemplate();
+        }
+
+        private sealed class ListViewTemplateLoader : TemplateLoader
+        {
+            protected override DataTemplate CreateTemplate() => root.CreateListItemTemplate();
+        }
+
+        private sealed class ListViewEmptyTemplateLoader : TemplateLoader
+        {
+            protected override DataTemplate CreateTemplate() => root.CreateNoResultTemplate();
         }
     }
 }

@@ -1,0 +1,9 @@
+namespace Elvaren.Mobile.Controls.Components.Validations
+{
+    public interface IValidationRule
+    {
+        string ValidationMessage { get; }
+
+        bool Check(object value);
+    }
+}
