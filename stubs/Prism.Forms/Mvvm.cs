@@ -35,17 +35,6 @@ namespace Prism.Mvvm
             return true;
         }
 
-        protected virtual bool SetProperty<T>(ref T storage, T value, Action onChanged, [CallerMemberName] string propertyName = null)
-        {
-            if (!SetProperty(ref storage, value, propertyName))
-            {
-                return false;
-            }
-
-            onChanged?.Invoke();
-            return true;
-        }
-
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
@@ -453,6 +442,8 @@ namespace Prism.Behaviors
 
         private void OnEventRaised(object sender, EventArgs eventArgs)
         {
+            // The element may raise the event while it takes a new binding context, before passing it on.
+            BindingContext = AssociatedObject?.BindingContext;
             var parameter = CommandParameter ?? (eventArgs == EventArgs.Empty ? null : eventArgs);
             if (Command?.CanExecute(parameter) == true)
             {

@@ -103,8 +103,6 @@ namespace Prism.Navigation
 
         public IEnumerable<string> Keys => _entries.Select(e => e.Key);
 
-        public object this[string key] => _entries.FirstOrDefault(e => e.Key == key).Value;
-
         public void Add(string key, object value)
         {
             _entries.Add(new KeyValuePair<string, object>(key, value));
@@ -585,8 +583,6 @@ namespace Prism.Navigation
                     return Leaf(flyout.Detail);
                 case NavigationPage navigationPage when navigationPage.CurrentPage != null:
                     return Leaf(navigationPage.CurrentPage);
-                case TabbedPage tabbedPage when tabbedPage.CurrentPage != null:
-                    return Leaf(tabbedPage.CurrentPage);
                 default:
                     return page;
             }
@@ -606,13 +602,6 @@ namespace Prism.Navigation
                     break;
                 case NavigationPage navigationPage:
                     foreach (var child in navigationPage.Navigation.NavigationStack.Reverse())
-                    {
-                        pages.AddRange(AllPages(child));
-                    }
-
-                    break;
-                case TabbedPage tabbedPage:
-                    foreach (var child in tabbedPage.Children)
                     {
                         pages.AddRange(AllPages(child));
                     }
