@@ -11,3 +11,19 @@ namespace Elvaren.Mobile.Droid
 		}
 	}
 }
+
+namespace Elvaren.Mobile.Droid {
+    public partial class Resource {
+
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.0.5")]
+        public partial class Style {
+
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Style() {
+            }
+        }
+    }
+}
