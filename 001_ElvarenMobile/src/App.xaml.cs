@@ -10,13 +10,27 @@ using Prism.Ioc;
 using Prism.Events;
 using Prism.Navigation;
 using Prism;
+using MonkeyCache;
 using MonkeyCache.SQLite;
+using Plugin.Media;
+using Plugin.Media.Abstractions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Elvaren.Mobile.Services.Abstract;
 using Elvaren.Mobile.Helpers;
 using Elvaren.Mobile.Extensions;
 using Elvaren.Mobile.Resources;
+using Elvaren.Mobile.Services.Base;
+using Elvaren.Mobile.Services.Element;
+using Elvaren.Mobile.Services.ElementType;
+using Elvaren.Mobile.Services.FileService;
+using Elvaren.Mobile.Services.Identity;
+using Elvaren.Mobile.Services.Settings;
+using Elvaren.Mobile.Services.Tenant;
+using Elvaren.Mobile.Services.Transaction;
+using Elvaren.Mobile.Services.TransactionType;
+using Elvaren.Mobile.Views;
+using Elvaren.Mobile.Views.Customer;
 
 [assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 namespace Elvaren.Mobile
@@ -60,6 +74,64 @@ namespace Elvaren.Mobile
             // application use the same instance.
             ContainerLocator.SetContainerExtension(() => container);
             return ContainerLocator.Current;
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // The cache folder is named after the app; the id has to be set before Barrel.Current is
+            // first read.
+            Barrel.ApplicationId = LogTag;
+            containerRegistry.RegisterInstance<IBarrel>(Barrel.Current);
+            containerRegistry.RegisterInstance<IMedia>(CrossMedia.Current);
+
+            // Shared state (settings, cache, event subscriptions) lives in singletons; the facade is
+            // created per view model, so it carries that page's navigation service.
+            containerRegistry.RegisterSingleton<ISettingsService, SettingsService>();
+            containerRegistry.RegisterSingleton<ICacheService, CacheService>();
+            containerRegistry.Register<IAppServicesFacade, AppServicesFacade>();
+            containerRegistry.RegisterSingleton<IApiService<IElementApi>, ApiService<IElementApi>>();
+            containerRegistry.RegisterSingleton<IApiService<IElementTypeApi>, ApiService<IElementTypeApi>>();
+            containerRegistry.RegisterSingleton<IApiService<ITenantApi>, ApiService<ITenantApi>>();
+            containerRegistry.RegisterSingleton<IApiService<ITransactionApi>, ApiService<ITransactionApi>>();
+            containerRegistry.RegisterSingleton<IApiService<ITransactionTypeApi>, ApiService<ITransactionTypeApi>>();
+            containerRegistry.RegisterSingleton<IIdentityService, IdentityService>();
+            containerRegistry.RegisterSingleton<ITenantService, TenantService>();
+            containerRegistry.RegisterSingleton<IElementService, ElementService>();
+            containerRegistry.RegisterSingleton<IElementTypeService, ElementTypeService>();
+            containerRegistry.RegisterSingleton<ITransactionService, TransactionService>();
+            containerRegistry.RegisterSingleton<ITransactionTypeService, TransactionTypeService>();
+            containerRegistry.RegisterSingleton<IFileReaderService, FileReaderService>();
+
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<LoginPage>();
+            containerRegistry.RegisterForNavigation<MainMenuPage>();
+            containerRegistry.RegisterForNavigation<MainPage>();
+            containerRegistry.RegisterForNavigation<MainReportPage>();
+            containerRegistry.RegisterForNavigation<SitesListPage>();
+            containerRegistry.RegisterForNavigation<SettingsPage>();
+            containerRegistry.RegisterForNavigation<SupportPage>();
+            containerRegistry.RegisterForNavigation<ScannerPage>();
+            containerRegistry.RegisterForNavigation<CodeEntryPage>();
+            containerRegistry.RegisterForNavigation<NoElementResultPage>();
+            containerRegistry.RegisterForNavigation<OcrPopupPage>();
+            containerRegistry.RegisterForNavigation<DataObjectDetailsPage>();
+            containerRegistry.RegisterForNavigation<DisplayImagePage>();
+            containerRegistry.RegisterForNavigation<MessagePage>();
+            containerRegistry.RegisterForNavigation<ElementListPage>();
+            containerRegistry.RegisterForNavigation<ElementFilterPage>();
+            containerRegistry.RegisterForNavigation<ElementSavePage>();
+            containerRegistry.RegisterForNavigation<FormPopupPage>();
+            containerRegistry.RegisterForNavigation<ListPopupPage>();
+            containerRegistry.RegisterForNavigation<TransactionListPage>();
+            containerRegistry.RegisterForNavigation<TransactionFilterPage>();
+            containerRegistry.RegisterForNavigation<TransactionDetailsPage>();
+            containerRegistry.RegisterForNavigation<OperationCreatePage>();
+            containerRegistry.RegisterForNavigation<ResultPage>();
+            containerRegistry.RegisterForNavigation<FeedListPage>();
+            containerRegistry.RegisterForNavigation<Ess2MainPage>();
+            containerRegistry.RegisterForNavigation<Ess2AboutPage>();
+            containerRegistry.RegisterForNavigation<BrameMexMainPage>();
+            containerRegistry.RegisterForNavigation<BrameMexCcPage>();
         }
 
         protected override void OnResume()

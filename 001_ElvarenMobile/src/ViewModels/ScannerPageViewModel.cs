@@ -57,7 +57,7 @@ namespace Elvaren.Mobile.ViewModels
         }
 
         public DelegateCommand<Result> ScanResultCommand =>
-            CreateCommand(async result =>
+            CreateCommand<Result>(async result =>
                 await RunSafe(ExecuteScanResultCommand(new ScannerResult(result?.Text))));
 
         public DelegateCommand ShowTextEntryCommand =>

@@ -7,6 +7,7 @@ using Elvaren.Mobile.Models;
 using Elvaren.Mobile.Services.Base;
 using Elvaren.Mobile.Services.FileService;
 using Elvaren.Mobile.Resources;
+using Elvaren.Mobile.ViewModels.Base;
 using System;
 using System.Collections.Generic;
 using System.Linq;

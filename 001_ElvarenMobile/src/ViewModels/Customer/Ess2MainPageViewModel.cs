@@ -1,4 +1,5 @@
 using Prism.Commands;
+using Prism.Navigation;
 using Prism.Services;
 using Elvaren.Mobile.Common;
 using Elvaren.Mobile.Controls;

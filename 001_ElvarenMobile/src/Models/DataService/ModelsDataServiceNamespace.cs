@@ -1,0 +1,9 @@
+namespace Elvaren.Mobile.Models.DataService
+{
+    /// <summary>
+    /// Keeps a namespace that files import; nothing else lives here yet.
+    /// </summary>
+    internal static class ModelsDataServiceNamespace
+    {
+    }
+}

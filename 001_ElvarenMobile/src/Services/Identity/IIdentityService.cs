@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace Elvaren.Mobile.Services.Identity
+{
+    public interface IIdentityService
+    {
+        Task<AuthContext> SignInAsync();
+
+        Task SignOutAsync();
+    }
+}
