@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace ElvarenMobile.Tests
+{
+    /// <summary>
+    /// The server stand-in on a free loopback port, in this process, with the app's settings and
+    /// device data (preferences, secure storage, cache) pointed at it and at a fresh folder.
+    /// </summary>
+    public class ServerFixture : IAsyncLifetime
+    {
+        public WebApplication Server { get; private set; }
+        public string BaseUrl { get; private set; }
+
+        public async Task InitializeAsync()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "elvaren-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("ELVAREN_DATA", data);
+            DeviceHost.DataDirectory = data;
+
+            Server = ElvarenServer.Program.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            await Server.StartAsync();
+            BaseUrl = Server.Urls.First().TrimEnd('/');
+
+            Elvaren.Mobile.GlobalSettings.Instance.ServicesEndpoint = BaseUrl + "/api";
+            Elvaren.Mobile.GlobalSettings.Instance.AuthorityEndpoint = BaseUrl + "/identity";
+        }
+
+        public async Task DisposeAsync() => await Server.DisposeAsync();
+    }
+}
