@@ -311,8 +311,8 @@ namespace ElvarenServer
         #region Access
 
         /// <summary>
-        /// Runs a handler for the caller of the request, under the store's lock. Without a token the
-        /// caller's tenant is the X-Tenant header, and only anonymous calls are let through.
+        /// Runs a handler for the caller of the request, under the store's lock. Without a (valid) token
+        /// the caller's tenant is the X-Tenant header, and only anonymous calls are let through.
         /// </summary>
         private IResult Call(HttpContext c, bool anonymous, Func<Caller, IResult> handler)
         {
@@ -323,7 +323,11 @@ namespace ElvarenServer
             }
             catch (SecurityTokenException e)
             {
-                return Error(401, "The access token is not valid: " + e.Message);
+                if (!anonymous)
+                {
+                    return Error(401, "The access token is not valid: " + e.Message);
+                }
+                principal = null;
             }
 
             Caller caller;
