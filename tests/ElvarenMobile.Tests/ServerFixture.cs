@@ -14,14 +14,17 @@ namespace ElvarenMobile.Tests
     /// </summary>
     public class ServerFixture : IAsyncLifetime
     {
+        private string _dataDirectory, _servicesEndpoint, _authorityEndpoint, _data;
+
         public WebApplication Server { get; private set; }
         public string BaseUrl { get; private set; }
 
         public async Task InitializeAsync()
         {
-            var data = Path.Combine(Path.GetTempPath(), "elvaren-tests-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("ELVAREN_DATA", data);
-            DeviceHost.DataDirectory = data;
+            (_dataDirectory, _servicesEndpoint, _authorityEndpoint) = (DeviceHost.DataDirectory, Elvaren.Mobile.GlobalSettings.Instance.ServicesEndpoint, Elvaren.Mobile.GlobalSettings.Instance.AuthorityEndpoint);
+            _data = Path.Combine(Path.GetTempPath(), "elvaren-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("ELVAREN_DATA", _data);
+            DeviceHost.DataDirectory = _data;
 
             Server = ElvarenServer.Program.Create(new[] { "--urls", "http://127.0.0.1:0" });
             await Server.StartAsync();
@@ -31,6 +34,20 @@ namespace ElvarenMobile.Tests
             Elvaren.Mobile.GlobalSettings.Instance.AuthorityEndpoint = BaseUrl + "/identity";
         }
 
-        public async Task DisposeAsync() => await Server.DisposeAsync();
+        public async Task DisposeAsync()
+        {
+            await Server.DisposeAsync();
+            DeviceHost.DataDirectory = _dataDirectory;
+            Elvaren.Mobile.GlobalSettings.Instance.ServicesEndpoint = _servicesEndpoint;
+            Elvaren.Mobile.GlobalSettings.Instance.AuthorityEndpoint = _authorityEndpoint;
+        }
+    }
+
+    /// <summary>
+    /// Tests that change the device state (preferences, secure storage, settings) run alone.
+    /// </summary>
+    [CollectionDefinition(nameof(ServerFixture), DisableParallelization = true)]
+    public class ServerCollection : ICollectionFixture<ServerFixture>
+    {
     }
 }
