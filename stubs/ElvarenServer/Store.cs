@@ -312,9 +312,13 @@ namespace ElvarenServer
                     text = Date(text)?.ToString("yyyy-MM-dd HH:mm") ?? text;
                     break;
                 case "Position":
+                    if (node is JsonObject location)
+                    {
+                        text = FormattableString.Invariant($"{Prop(location, "latitude")},{Prop(location, "longitude")}");
+                    }
                     var parts = text.Split(',');
                     native = text;
-                    text = parts.Length == 2 ? $"{Number(parts[0]):0.00000}, {Number(parts[1]):0.00000}" : text;
+                    text = parts.Length == 2 ? FormattableString.Invariant($"{Number(parts[0]):0.00000}, {Number(parts[1]):0.00000}") : text;
                     break;
                 case "File":
                 case "Image":
