@@ -381,7 +381,7 @@ namespace ElvarenServer
                     return (string.IsNullOrEmpty(min) || n >= Number(min)) && (string.IsNullOrEmpty(max) || n <= Number(max));
                 }
                 var width = d.FieldType == "Time" ? 5 : d.FieldType == "DateTime" ? 16 : 10;
-                string Norm(string x) => d.FieldType == "Time" ? x.PadLeft(5, '0')[..Math.Min(5, x.Length)] : (Date(x)?.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) ?? x)[..width];
+                string Norm(string x) => d.FieldType == "Time" ? x.PadLeft(5, '0')[..5] : (Date(x)?.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) ?? x.PadRight(16))[..width];
                 return (string.IsNullOrEmpty(min) || string.CompareOrdinal(Norm(stored), Norm(min)) >= 0)
                     && (string.IsNullOrEmpty(max) || string.CompareOrdinal(Norm(stored), Norm(max)) <= 0);
             }
