@@ -16,9 +16,6 @@ namespace Fusillade
     {
         public RateLimitedHttpMessageHandler(HttpMessageHandler handler, Priority basePriority) : base(handler)
         {
-            Priority = basePriority;
         }
-
-        public Priority Priority { get; }
     }
 }
