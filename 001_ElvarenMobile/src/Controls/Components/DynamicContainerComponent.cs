@@ -61,6 +61,7 @@ namespace Elvaren.Mobile.Controls.Components
             _summary.Text = string.Join("\n", Form.VisibleComponents
                 .Where(c => c.GetComponentValue() != null && !(c is DynamicContainerComponent))
                 .Select(c => $"{c.LabelText}: {c.GetComponentValue()}"));
+            _summary.IsVisible = _summary.Text.Length > 0;
         }
     }
 }

@@ -145,8 +145,10 @@ namespace Elvaren.Mobile.Controls.Components.Base
                 case UiPresentation.File:
                     component = new FileComponent(this, dataProperty);
                     break;
-                case UiPresentation.Select:
                 case UiPresentation.MultiSelect:
+                    component = new MultiSelectComponent(this, dataProperty);
+                    break;
+                case UiPresentation.Select:
                 case UiPresentation.Segmented:
                     component = new PickerComponent(this, dataProperty) { Title = AppResources.ChooseAnItem };
                     break;
