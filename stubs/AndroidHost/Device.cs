@@ -5,11 +5,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
 using Plugin.Media;
 using Prism.Ioc;
 using Prism.Navigation;
+using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -29,6 +31,8 @@ namespace AndroidHost
         private Thread _thread;
         private Activity _activity;
         private string _photoSource;
+        private TaskCompletionSource<string> _askedPath;
+        private string _askedTitle;
 
         /// <summary>Gets whether the app has ended (quit, or the activity finished).</summary>
         public bool HasQuit => _loop == null || _activity?.IsFinishing == true;
@@ -46,6 +50,7 @@ namespace AndroidHost
                     _output.Add(line);
                 }
             };
+            DeviceHost.AskPath = AskPath;
             MediaHost.PhotoRequested += OnPhotoRequested;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => AddDialog(args));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => AddDialog(args));
@@ -104,8 +109,20 @@ namespace AndroidHost
         /// <summary>Gets the number of the first line of the last screen that contains text (0 when none does).</summary>
         public int Find(string text) => _lines?.FindIndex(l => l.Text.Contains(text, StringComparison.OrdinalIgnoreCase)) + 1 ?? 0;
 
+        /// <summary>Closes the app as a person does (it goes to sleep) and ends the main thread.</summary>
         public void Stop()
         {
+            if (_loop != null && !HasQuit)
+            {
+                OnMain(() =>
+                {
+                    PopupNavigation.Instance.PopAllAsync();
+                    Application.Current?.SendSleep();
+                    return 0;
+                });
+                WaitIdle();
+            }
+
             MediaHost.PhotoRequested -= OnPhotoRequested;
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
@@ -117,6 +134,7 @@ namespace AndroidHost
             }
 
             _loop = null;
+            Application.ClearCurrent();
         }
 
         private string Execute(string verb, string[] parts)
@@ -154,11 +172,15 @@ namespace AndroidHost
                     return _scanners.Select(s => s.ScanFile(argument)).ToList().Any(r => r != null) ? null : "no code found in " + argument;
                 case "photo" when argument != null:
                     return MediaHost.SupplyPhoto(argument) ? null : MediaHost.IsWaiting ? "no such file: " + argument : "no photo asked for";
+                case "file" when argument != null:
+                    var asked = Interlocked.Exchange(ref _askedPath, null);
+                    asked?.SetResult(argument);
+                    return asked == null ? "no file asked for" : null;
                 case "net" when argument == "on" || argument == "off":
                     DeviceHost.SetNetworkAccess(argument == "on" ? NetworkAccess.Internet : NetworkAccess.None);
                     return null;
                 default:
-                    return "unknown command: " + string.Join(" ", parts) + " (tap N, type N TEXT, back, scan FILE, photo FILE, net on|off, quit)";
+                    return "unknown command: " + string.Join(" ", parts) + " (tap N, type N TEXT, back, scan FILE, photo FILE, file FILE, net on|off, quit)";
             }
         }
 
@@ -190,6 +212,14 @@ namespace AndroidHost
             {
                 _choice = null;
             }
+            else if (MediaHost.IsWaiting)
+            {
+                MediaHost.SupplyPhoto(null);
+            }
+            else if (Interlocked.Exchange(ref _askedPath, null) is TaskCompletionSource<string> asked)
+            {
+                asked.SetResult(null);
+            }
             else if (FindPresentedFlyout() is FlyoutPage flyout)
             {
                 flyout.IsPresented = false;
@@ -201,6 +231,15 @@ namespace AndroidHost
         }
 
         private void OnPhotoRequested(string source) => _photoSource = source;
+
+        // The file picker waits until the person names a file (file FILE) or goes back.
+        private Task<string> AskPath(string title)
+        {
+            var asked = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            _askedTitle = title;
+            Interlocked.Exchange(ref _askedPath, asked)?.TrySetResult(null);
+            return asked.Task;
+        }
 
         private void AddDialog(object dialog)
         {
@@ -219,7 +258,7 @@ namespace AndroidHost
             }
         }
 
-        private bool WaitsForPerson() => PendingDialog() != null || SnackBarHost.Current != null || MediaHost.IsWaiting;
+        private bool WaitsForPerson() => PendingDialog() != null || SnackBarHost.Current != null || MediaHost.IsWaiting || _askedPath != null;
 
         // Quiet: no work queued or running on the main thread, no HTTP request in flight, no timer due soon,
         // nothing new for a short while, and no async method still running unless the app waits for the person.
@@ -236,7 +275,7 @@ namespace AndroidHost
                 }
 
                 var last = _loop.LastActivity > HttpTracker.LastChange ? _loop.LastActivity : HttpTracker.LastChange;
-                if (now - last < Quiet || _loop.NextTimer - now < Quiet)
+                if (now - last < Quiet || _loop.NextTimer - now < TimeSpan.FromSeconds(1))
                 {
                     continue;
                 }

@@ -75,6 +75,11 @@ namespace AndroidHost
                 _text.AppendLine(_photoSource + ": waiting for a photo");
             }
 
+            if (_askedPath != null)
+            {
+                _text.AppendLine($"files: waiting for a file ({_askedTitle})");
+            }
+
             lock (_output)
             {
                 _output.ForEach(line => _text.AppendLine("device: " + line));
@@ -357,9 +362,21 @@ namespace AndroidHost
                 }
 
                 views[item] = itemView;
-                var selectable = itemsView is CarouselView || (itemsView as SelectableItemsView)?.SelectionMode != SelectionMode.None;
-                Add(depth, "item", TextOf(itemView) ?? string.Empty, selectable ? Enabled(itemsView, () => Select(itemsView, item)) : null);
-                Walk(itemView, depth + 1, true);
+                if (itemsView is CarouselView || (itemsView as SelectableItemsView)?.SelectionMode != SelectionMode.None)
+                {
+                    Add(depth, "item", TextOf(itemView) ?? string.Empty, Enabled(itemsView, () => Select(itemsView, item)));
+                    Walk(itemView, depth + 1, true);
+                }
+                else if (itemView.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                {
+                    // The item's own tap stands for the item.
+                    Walk(itemView, depth, true);
+                }
+                else
+                {
+                    Add(depth, "item", TextOf(itemView) ?? string.Empty);
+                    Walk(itemView, depth + 1, true);
+                }
             }
 
             foreach (var gone in old.Where(o => !views.ContainsKey(o.Key)))
