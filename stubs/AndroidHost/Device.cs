@@ -63,13 +63,21 @@ namespace AndroidHost
             }))
             { IsBackground = true, Name = "main" };
             _thread.Start();
+            OnMain(() => _activity);
         }
 
         /// <summary>Waits until the app is quiet and returns the screen as text.</summary>
         public string Screen()
         {
             WaitIdle();
-            return OnMain(Render);
+            try
+            {
+                return OnMain(Render);
+            }
+            catch (Exception e)
+            {
+                return "! the screen cannot be shown: " + e;
+            }
         }
 
         /// <summary>Carries out one command line, waits until the app is quiet and returns the new screen (or an error line).</summary>
