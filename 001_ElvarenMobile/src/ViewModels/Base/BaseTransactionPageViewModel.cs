@@ -4,6 +4,7 @@ using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
 using Elvaren.Mobile.Common;
+using Elvaren.Mobile.Helpers;
 using Elvaren.Mobile.Models;
 using Elvaren.Mobile.Models.Events;
 using Elvaren.Mobile.Services.Base;
@@ -128,10 +129,15 @@ namespace Elvaren.Mobile.ViewModels.Base
         #region --- Private helpers ---
 
         /// <summary>
-        /// The drawer shows beside each transaction list how many transactions are started.
+        /// The drawer shows beside each transaction list how many transactions are started; only a signed-in user may count them.
         /// </summary>
         private async Task CountListActions(DrawerActionCollection collection)
         {
+            if (!ApplicationHelper.IsAuthenticated())
+            {
+                return;
+            }
+
             foreach (var action in collection.Actions.Where(a => a.ListView != null))
             {
                 action.Count = (int)await _transactionService.GetTransactionIndicators(new TransactionsIndicatorRequest
