@@ -1,4 +1,3 @@
-using Elvaren.Mobile.Controls.Components;
 using Elvaren.Mobile.Views.Templates.Form;
 using Xamarin.Forms;
 

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Elvaren.Mobile.Common;
-using Elvaren.Mobile.Controls.Components;
 using Elvaren.Mobile.Models;
 using Elvaren.Mobile.Resources;
 using Elvaren.Mobile.Services.Base;
