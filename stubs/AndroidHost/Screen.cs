@@ -64,7 +64,9 @@ namespace AndroidHost
 
             var hasBar = chain.Any(p => p is NavigationPage) && NavigationPage.GetHasNavigationBar(page);
             var title = string.IsNullOrEmpty(page.Title) && hasBar ? TextOf(NavigationPage.GetTitleView(page)) : page.Title;
-            _text.AppendLine($"[{page.GetType().Name}] {title}".TrimEnd());
+            // An open menu is shown under the name of its flyout page.
+            var shown = chain.Count > 1 && chain[chain.Count - 2] is FlyoutPage flyout && flyout.Flyout == page ? flyout : page;
+            _text.AppendLine($"[{shown.GetType().Name}] {title}".TrimEnd());
             if (!RenderDialog())
             {
                 RenderPage(page, chain, hasBar);
@@ -193,7 +195,8 @@ namespace AndroidHost
             var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             if (taps?.Count > 0 && !(view is Button || view is ImageButton))
             {
-                Add(depth, "tap", TextOf(view) ?? ImageName(SourceOf(view)) ?? string.Empty, Enabled(view, () => taps.ForEach(t => t.SendTapped(view))));
+                var tapName = TextOf(view) ?? taps.Select(t => CommandName(t.Command, t)).FirstOrDefault(n => n != null) ?? ImageName(SourceOf(view) ?? FirstImage(view));
+                Add(depth, "tap", tapName ?? string.Empty, Enabled(view, () => taps.ForEach(t => t.SendTapped(view))));
                 WalkChildren(element, depth + 1, true);
                 return;
             }
@@ -201,14 +204,14 @@ namespace AndroidHost
             switch (element)
             {
                 case Label label:
-                    if (!muted)
+                    if (!muted && LabelText(label).Length > 0)
                     {
                         Add(depth, "label", LabelText(label));
                     }
 
                     return;
                 case Button button:
-                    Add(depth, "button", NonEmpty(button.Text) ?? ImageName(button.ImageSource) ?? CommandName(button.Command, button), Enabled(button, button.SendClicked));
+                    Add(depth, "button", NonEmpty(button.Text) ?? CommandName(button.Command, button) ?? ImageName(button.ImageSource), Enabled(button, button.SendClicked));
                     return;
                 case ImageButton imageButton:
                     Add(depth, "button", CommandName(imageButton.Command, imageButton) ?? ImageName(imageButton.Source), Enabled(imageButton, imageButton.SendClicked));
@@ -458,10 +461,10 @@ namespace AndroidHost
                 return;
             }
 
-            var text = (element as Label) != null ? LabelText((Label)element) : null;
-            if (!string.IsNullOrWhiteSpace(text))
+            var text = element is Label label ? LabelText(label) : null;
+            if (!string.IsNullOrEmpty(text))
             {
-                texts.Add(text.Trim());
+                texts.Add(text);
             }
 
             foreach (var child in ((IElementController)element).LogicalChildren)
@@ -471,7 +474,11 @@ namespace AndroidHost
         }
 
         private static string LabelText(Label label)
-            => (label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text)?.Replace("\r", string.Empty).Replace("\n", " / ") ?? string.Empty;
+            => string.Join(" / ", ((label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text) ?? string.Empty)
+                .Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0));
+
+        private static ImageSource FirstImage(Element element)
+            => element is Image image ? image.Source : ((IElementController)element).LogicalChildren.Select(FirstImage).FirstOrDefault(i => i != null);
 
         private static ImageSource SourceOf(View view)
             => view?.GetType().GetProperty("Source")?.GetValue(view) as ImageSource;
