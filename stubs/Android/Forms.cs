@@ -1,9 +1,11 @@
 // Stand-in for Xamarin.Forms.Platform.Android: Forms.Init installs headless platform services (main-thread
-// dispatch and timers on the MainLoop, named sizes, system styles, device info) so Xamarin.Forms runs with no
-// renderer, and FormsAppCompatActivity makes the loaded application the running one.
+// dispatch and timers on the MainLoop, named sizes, system styles, device info, the image cache's store) so
+// Xamarin.Forms runs with no renderer; FormsAppCompatActivity makes the loaded application the running one and,
+// as renderers do, tells the pages on screen when they appear and go.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -76,7 +78,7 @@ namespace Xamarin.Forms
 
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => _http.GetStreamAsync(uri, cancellationToken);
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStore(IsolatedStorageFile.GetUserStoreForApplication());
 
             public void OpenUriAction(Uri uri) => throw new NotSupportedException("Open links through Xamarin.Essentials.Launcher.");
 
@@ -87,6 +89,31 @@ namespace Xamarin.Forms
             // Nothing is drawn: every view asks for the same plain size within the room it gets.
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
                 => new SizeRequest(new Size(Math.Min(widthConstraint, 100), Math.Min(heightConstraint, 40)));
+        }
+
+        private sealed class IsolatedStore : IIsolatedStorageFile
+        {
+            private readonly IsolatedStorageFile _store;
+
+            public IsolatedStore(IsolatedStorageFile store) => _store = store;
+
+            public Task CreateDirectoryAsync(string path)
+            {
+                _store.CreateDirectory(path);
+                return Task.CompletedTask;
+            }
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(_store.DirectoryExists(path));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(_store.FileExists(path));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(_store.GetLastWriteTime(path));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access)
+                => Task.FromResult<Stream>(_store.OpenFile(path, mode, access));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+                => Task.FromResult<Stream>(_store.OpenFile(path, mode, access, share));
         }
 
         // Animations end at once: with the system ticker off, Xamarin.Forms jumps to their last frame.
