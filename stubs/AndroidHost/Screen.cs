@@ -206,12 +206,13 @@ namespace AndroidHost
                 case Label label:
                     if (!muted && LabelText(label).Length > 0)
                     {
-                        Add(depth, "label", LabelText(label));
+                        Add(depth, "label", IconName(label.Text) ?? LabelText(label));
                     }
 
                     return;
                 case Button button:
-                    Add(depth, "button", NonEmpty(button.Text) ?? CommandName(button.Command, button) ?? ImageName(button.ImageSource), Enabled(button, button.SendClicked));
+                    var text = IconName(button.Text) == null ? NonEmpty(button.Text) : null;
+                    Add(depth, "button", text ?? CommandName(button.Command, button) ?? IconName(button.Text) ?? ImageName(button.ImageSource), Enabled(button, button.SendClicked));
                     return;
                 case ImageButton imageButton:
                     Add(depth, "button", CommandName(imageButton.Command, imageButton) ?? ImageName(imageButton.Source), Enabled(imageButton, imageButton.SendClicked));
@@ -370,9 +371,9 @@ namespace AndroidHost
                     Add(depth, "item", TextOf(itemView) ?? string.Empty, Enabled(itemsView, () => Select(itemsView, item)));
                     Walk(itemView, depth + 1, true);
                 }
-                else if (itemView.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                else if (Tappables(itemView).ToList() is var tappables && tappables.Count == 1 && TextOf(tappables[0]) == TextOf(itemView))
                 {
-                    // The item's own tap stands for the item.
+                    // An item whose text all sits in one tappable view is shown as that view.
                     Walk(itemView, depth, true);
                 }
                 else
@@ -462,7 +463,7 @@ namespace AndroidHost
             }
 
             var text = element is Label label ? LabelText(label) : null;
-            if (!string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(text) && IconName(text) == null)
             {
                 texts.Add(text);
             }
@@ -477,6 +478,18 @@ namespace AndroidHost
             => string.Join(" / ", ((label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text) ?? string.Empty)
                 .Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0));
 
+        private static IEnumerable<View> Tappables(Element element)
+        {
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
+            {
+                return Enumerable.Empty<View>();
+            }
+
+            return element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+                ? new[] { view }
+                : ((IElementController)element).LogicalChildren.SelectMany(Tappables);
+        }
+
         private static ImageSource FirstImage(Element element)
             => element is Image image ? image.Source : ((IElementController)element).LogicalChildren.Select(FirstImage).FirstOrDefault(i => i != null);
 
@@ -489,7 +502,7 @@ namespace AndroidHost
             {
                 case FileImageSource file: return NonEmpty(file.File);
                 case UriImageSource uri: return uri.Uri?.Segments.LastOrDefault();
-                case FontImageSource font: return string.IsNullOrEmpty(font.Glyph) ? null : "icon " + char.ConvertToUtf32(font.Glyph, 0).ToString("X");
+                case FontImageSource font: return IconName(font.Glyph);
                 case StreamImageSource _: return "picture";
                 default: return null;
             }
@@ -511,6 +524,10 @@ namespace AndroidHost
 
             return name;
         }
+
+        // Text drawn with an icon font (private use code points) is named by its code point.
+        private static string IconName(string text)
+            => !string.IsNullOrEmpty(text) && text.All(c => (c >= '\uE000' && c <= '\uF8FF') || char.IsSurrogate(c)) ? "icon " + char.ConvertToUtf32(text, 0).ToString("X") : null;
 
         private static string NonEmpty(string text) => string.IsNullOrWhiteSpace(text) ? null : text;
     }
