@@ -508,7 +508,8 @@ namespace AndroidHost
             }
         }
 
-        // The name under which the bound view model offers the command (ScanCommand → Scan), else its kind.
+        // The name under which the bound view model offers the command (ScanCommand → Scan), or of a command
+        // markup extension ({prism:GoBack} → GoBack); else null.
         private static string CommandName(ICommand command, BindableObject owner)
         {
             if (command == null)
@@ -516,13 +517,15 @@ namespace AndroidHost
                 return null;
             }
 
-            var name = owner.BindingContext?.GetType().GetProperties().FirstOrDefault(p => typeof(ICommand).IsAssignableFrom(p.PropertyType) && p.GetIndexParameters().Length == 0 && ReferenceEquals(p.GetValue(owner.BindingContext), command))?.Name ?? command.GetType().Name;
-            foreach (var suffix in new[] { "Command", "Extension" })
+            var name = owner.BindingContext?.GetType().GetProperties()
+                .FirstOrDefault(p => typeof(ICommand).IsAssignableFrom(p.PropertyType) && p.GetIndexParameters().Length == 0 && ReferenceEquals(p.GetValue(owner.BindingContext), command))?.Name;
+            if (name != null)
             {
-                name = name.EndsWith(suffix) && name.Length > suffix.Length ? name.Substring(0, name.Length - suffix.Length) : name;
+                return name.EndsWith("Command") && name.Length > 7 ? name.Substring(0, name.Length - 7) : name;
             }
 
-            return name;
+            name = command.GetType().Name;
+            return name.EndsWith("Extension") ? name.Substring(0, name.Length - 9) : null;
         }
 
         // Text drawn with an icon font (private use code points) is named by its code point.
