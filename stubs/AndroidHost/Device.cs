@@ -80,10 +80,10 @@ namespace AndroidHost
             }
         }
 
-        /// <summary>Carries out one command line, waits until the app is quiet and returns the new screen (or an error line).</summary>
+        /// <summary>Carries out one command line (a blank one only waits), waits until the app is quiet and returns the new screen (or an error line).</summary>
         public string Run(string command)
         {
-            var parts = (command ?? "quit").Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            var parts = (command ?? "quit").Split(' ', 3, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             var verb = parts.Length > 0 ? parts[0].ToLowerInvariant() : string.Empty;
             if (verb == "quit")
             {
@@ -91,9 +91,13 @@ namespace AndroidHost
                 return "bye";
             }
 
-            if (_lines == null)
+            if (_lines == null || verb.Length == 0)
             {
-                Screen();
+                var screen = Screen();
+                if (verb.Length == 0)
+                {
+                    return screen;
+                }
             }
 
             lock (_output)

@@ -52,8 +52,7 @@ namespace AndroidHost
             }
             else
             {
-                var modals = Application.Current?.MainPage?.Navigation.ModalStack;
-                AddShown(modals?.Count > 0 ? modals[modals.Count - 1] : Application.Current?.MainPage, chain);
+                AddShown(Root(), chain);
             }
 
             var page = chain.LastOrDefault();
@@ -96,7 +95,11 @@ namespace AndroidHost
             if (dialog is AlertArguments alert)
             {
                 _text.AppendLine("alert: " + alert.Title);
-                _text.AppendLine("  " + alert.Message);
+                if (!string.IsNullOrEmpty(alert.Message))
+                {
+                    _text.AppendLine("  " + alert.Message);
+                }
+
                 if (alert.Accept != null)
                 {
                     Add(0, "choice", alert.Accept, () => alert.SetResult(true));
@@ -143,7 +146,7 @@ namespace AndroidHost
             {
                 foreach (var item in chain.SelectMany(p => p.ToolbarItems).OrderBy(i => i.Priority))
                 {
-                    Add(0, "toolbar", item.Text ?? ImageName(item.IconImageSource), item.IsEnabled ? () => ((IMenuItemController)item).Activate() : (Action)null);
+                    Add(0, "toolbar", NonEmpty(item.Text) ?? ImageName(item.IconImageSource), item.IsEnabled ? () => ((IMenuItemController)item).Activate() : (Action)null);
                 }
             }
 
@@ -176,10 +179,17 @@ namespace AndroidHost
             }
         }
 
-        private FlyoutPage FindPresentedFlyout()
+        // The top modal page, else the main page.
+        private static Page Root()
+        {
+            var modals = Application.Current?.MainPage?.Navigation.ModalStack;
+            return modals?.Count > 0 ? modals[modals.Count - 1] : Application.Current?.MainPage;
+        }
+
+        private static FlyoutPage FindPresentedFlyout()
         {
             var chain = new List<Page>();
-            AddShown(Application.Current?.MainPage, chain);
+            AddShown(Root(), chain);
             return chain.OfType<FlyoutPage>().FirstOrDefault(f => f.IsPresented);
         }
 
@@ -442,7 +452,7 @@ namespace AndroidHost
         private void AddTyped(int depth, string kind, string placeholder, string text, VisualElement element, Action<string> type)
         {
             var label = string.IsNullOrEmpty(placeholder) ? kind : $"{kind} ({placeholder})";
-            Add(depth, label, text ?? string.Empty, null, element.IsEnabled ? type : null);
+            Add(depth, label, text ?? string.Empty, null, element.IsEnabled && (element as InputView)?.IsReadOnly != true ? type : null);
         }
 
         private static Action Enabled(VisualElement element, Action action) => element.IsEnabled ? action : null;
