@@ -444,7 +444,7 @@ namespace AndroidHost
 
         private void Add(int depth, string kind, string text, Action tap = null, Action<string> type = null)
         {
-            var line = new ScreenLine { Text = $"{kind}: {text}".TrimEnd(), Tap = tap, Type = type };
+            var line = new ScreenLine { Text = string.IsNullOrEmpty(text) ? kind : $"{kind}: {text}", Tap = tap, Type = type };
             _lines.Add(line);
             _text.AppendLine($"{new string(' ', depth * 2)}{_lines.Count,2}. {line.Text}");
         }
