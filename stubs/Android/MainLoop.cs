@@ -2,6 +2,7 @@
 // (stubs/AndroidHost) runs it and asks it whether the app has gone quiet.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 
@@ -134,10 +135,12 @@ namespace Android.OS
                 }
 
                 Execute(next);
-                if (IsEmpty())
+                lock (_lock)
                 {
-                    Execute(Idle);
+                    next = _queue.Count == 0 ? Idle : null;
                 }
+
+                Execute(next);
 
                 lock (_lock)
                 {
@@ -178,11 +181,6 @@ namespace Android.OS
             }
         }
 
-        private bool IsEmpty()
-        {
-            lock (_lock) return _queue.Count == 0;
-        }
-
         private bool TryTake(out Action next)
         {
             var now = DateTime.UtcNow;
@@ -199,15 +197,6 @@ namespace Android.OS
             return next != null;
         }
 
-        private DateTime NextTimerUnlocked()
-        {
-            var next = DateTime.MaxValue;
-            foreach (var timer in _timers)
-            {
-                next = timer.Key < next ? timer.Key : next;
-            }
-
-            return next;
-        }
+        private DateTime NextTimerUnlocked() => _timers.Count == 0 ? DateTime.MaxValue : _timers.Min(t => t.Key);
     }
 }
