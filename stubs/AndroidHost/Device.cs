@@ -37,12 +37,16 @@ namespace AndroidHost
         /// <summary>Gets whether the app has ended (quit, or the activity finished).</summary>
         public bool HasQuit => _loop == null || _activity?.IsFinishing == true;
 
-        /// <summary>Starts the app as Android does: the MainLauncher activity of the head, OnCreate on the main thread.</summary>
+        /// <summary>
+        /// Starts the app as Android does: the MainLauncher activity of the head, OnCreate on the main thread. The
+        /// device's data folder is read anew from ELVAREN_DATA.
+        /// </summary>
         public void Start()
         {
             HttpTracker.Install();
             _loop = new MainLoop();
             DeviceHost.MainContext = _loop;
+            DeviceHost.DataDirectory = null;
             DeviceHost.Output = line =>
             {
                 lock (_output)
