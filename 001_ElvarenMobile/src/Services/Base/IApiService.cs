@@ -14,7 +14,3 @@ namespace Elvaren.Mobile.Services.Base
     {
     }
 }
-
-namespace Elvaren.Mobile.Services.Base.Interfaces
-{
-}
