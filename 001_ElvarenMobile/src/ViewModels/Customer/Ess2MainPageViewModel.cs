@@ -148,7 +148,7 @@ namespace Elvaren.Mobile.ViewModels.Customer
 					break;
 
 				case NavigationConstants.About:
-					await NavigationService.NavigateAsync("ScannerPage");
+					await NavigationService.NavigateAsync("Ess2AboutPage");
 					break;
 				
 				case NavigationConstants.Report:
