@@ -47,6 +47,7 @@ namespace ElvarenServer
 
             identity.Map(app);
             new Api(store, identity).Map(app);
+            new Feed(Arg("--data") ?? Path.Combine(AppContext.BaseDirectory, "data.json")).Map(app);
             return app;
         }
     }
