@@ -32,6 +32,11 @@ namespace Elvaren.Mobile
 
         public string ContactGDPR { get; set; } = "http://127.0.0.1:5080/privacy";
 
+        /// <summary>
+        /// RSS feed of the news page.
+        /// </summary>
+        public string NewsFeedEndpoint { get; set; } = "http://127.0.0.1:5080/feed";
+
         #endregion
 
         #region Sign-in

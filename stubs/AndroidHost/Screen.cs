@@ -219,6 +219,20 @@ namespace AndroidHost
                         Add(depth, "label", IconName(label.Text) ?? LabelText(label));
                     }
 
+                    // A tappable span (a link within a text) is a line of its own.
+                    foreach (var span in muted ? new List<Span>() : label.FormattedText?.Spans.Where(s => s.GestureRecognizers.Any()).ToList() ?? new List<Span>())
+                    {
+                        Add(depth + 1, "tap", span.Text, () => span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(t => t.SendTapped(label)));
+                    }
+
+                    return;
+                case Xamarin.Forms.GoogleMaps.Map map:
+                    Add(depth, "map", map.VisibleRegion == null ? string.Empty : "centre " + Position(map.VisibleRegion.Center));
+                    foreach (var pin in map.Pins.ToList())
+                    {
+                        Add(depth + 1, "pin", NonEmpty(pin.Label) ?? Position(pin.Position), () => map.SendPinClicked(pin));
+                    }
+
                     return;
                 case Button button:
                     var text = IconName(button.Text) == null ? NonEmpty(button.Text) : null;
@@ -280,6 +294,13 @@ namespace AndroidHost
                     return;
                 case ItemsView itemsView:
                     WalkItemsView(itemsView, depth);
+                    return;
+                case TableView tableView:
+                    foreach (var cell in tableView.Root.SelectMany(section => section).OfType<ViewCell>())
+                    {
+                        Walk(cell.View, depth, muted);
+                    }
+
                     return;
                 case SignaturePadView pad:
                     Add(depth, "signature", pad.IsBlank ? "blank" : pad.Strokes.Count() + (pad.Strokes.Count() == 1 ? " stroke" : " strokes"), null, points => pad.AddStroke(points.Split(' ', StringSplitOptions.RemoveEmptyEntries)
@@ -541,6 +562,9 @@ namespace AndroidHost
         // Text drawn with an icon font (private use code points) is named by its code point.
         private static string IconName(string text)
             => !string.IsNullOrEmpty(text) && text.All(c => (c >= '\uE000' && c <= '\uF8FF') || char.IsSurrogate(c)) ? "icon " + char.ConvertToUtf32(text, 0).ToString("X") : null;
+
+        private static string Position(Xamarin.Forms.GoogleMaps.Position position)
+            => string.Format(CultureInfo.InvariantCulture, "{0:0.####},{1:0.####}", position.Latitude, position.Longitude);
 
         private static string NonEmpty(string text) => string.IsNullOrWhiteSpace(text) ? null : text;
     }
