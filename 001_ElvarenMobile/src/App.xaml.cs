@@ -20,6 +20,7 @@ using Xamarin.Forms.Xaml;
 using Elvaren.Mobile.Services.Abstract;
 using Elvaren.Mobile.Helpers;
 using Elvaren.Mobile.Extensions;
+using Elvaren.Mobile.Models.Events;
 using Elvaren.Mobile.Refit;
 using Elvaren.Mobile.Resources;
 using Elvaren.Mobile.Services.Base;
@@ -65,6 +66,9 @@ namespace Elvaren.Mobile
             }
 
             InitializeAppCenter();
+
+            _eventAggregator = Container.Resolve<IEventAggregator>();
+            _eventAggregator.GetEvent<AuthenticationEvent>().Subscribe(OnAuthentication);
 
             await Navigate();
         }
@@ -179,6 +183,17 @@ namespace Elvaren.Mobile
                 {
                     await AppCenterHelper.TrackErrorAsync(result.Exception);
                 }
+            }
+        }
+
+        /// <summary>
+        /// After a sign-in or sign-out the app opens the event's destination, when it names one.
+        /// </summary>
+        private void OnAuthentication(AuthenticationEventDetails details)
+        {
+            if (details.Destination != null)
+            {
+                MainThread.BeginInvokeOnMainThread(async () => await NavigationService.NavigateAsync(details.Destination));
             }
         }
 
