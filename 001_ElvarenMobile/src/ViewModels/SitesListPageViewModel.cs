@@ -91,6 +91,7 @@ namespace Elvaren.Mobile.ViewModels
             // The new site is stored before the events are published, so subscribers reading the
             // setting see the new value.
             SettingsService.SetValue(StorageKeys.Site, site.Key);
+            _currentSite = site.Key;
 
             EventAggregator.GetEvent<SiteSelectedEvent>().Publish(site);
             EventAggregator.GetEvent<TransactionRequestEvent>().Publish();
