@@ -28,6 +28,8 @@ using Elvaren.Mobile.Services.Element;
 using Elvaren.Mobile.Services.ElementType;
 using Elvaren.Mobile.Services.FileService;
 using Elvaren.Mobile.Services.Identity;
+using Elvaren.Mobile.Services.Operation;
+using Elvaren.Mobile.Services.Records;
 using Elvaren.Mobile.Services.Settings;
 using Elvaren.Mobile.Services.Tenant;
 using Elvaren.Mobile.Services.Transaction;
@@ -100,12 +102,15 @@ namespace Elvaren.Mobile
             containerRegistry.RegisterSingleton<IApiService<ITenantApi>, ApiService<ITenantApi>>();
             containerRegistry.RegisterSingleton<IApiService<ITransactionApi>, ApiService<ITransactionApi>>();
             containerRegistry.RegisterSingleton<IApiService<ITransactionTypeApi>, ApiService<ITransactionTypeApi>>();
+            containerRegistry.RegisterSingleton<IApiService<IOperationApi>, ApiService<IOperationApi>>();
             containerRegistry.RegisterSingleton<IIdentityService, IdentityService>();
             containerRegistry.RegisterSingleton<ITenantService, TenantService>();
             containerRegistry.RegisterSingleton<IElementService, ElementService>();
             containerRegistry.RegisterSingleton<IElementTypeService, ElementTypeService>();
             containerRegistry.RegisterSingleton<ITransactionService, TransactionService>();
             containerRegistry.RegisterSingleton<ITransactionTypeService, TransactionTypeService>();
+            containerRegistry.RegisterSingleton<IOperationService, OperationService>();
+            containerRegistry.RegisterSingleton<IRecordService, RecordService>();
             containerRegistry.RegisterSingleton<IFileReaderService, FileReaderService>();
 
             containerRegistry.RegisterForNavigation<NavigationPage>();
