@@ -55,7 +55,7 @@ namespace ElvarenServer
     /// <summary>
     /// The REST API. Every answer is {"data": …, "errors": […]}; an error is a non-2xx status.
     /// </summary>
-    public class Api
+    public partial class Api
     {
         private readonly Store _store;
         private readonly Identity _identity;
@@ -137,6 +137,7 @@ namespace ElvarenServer
                     && (string.IsNullOrEmpty(elementTypeId) || t.ElementTypeIds.Count == 0 || t.ElementTypeIds.Contains(elementTypeId)));
                 return Ok(new JsonArray(types.Select(t => (JsonNode)_store.TypeModel(t)).ToArray()));
             }));
+            MapOperations(app);
         }
 
         #region Handlers
@@ -183,7 +184,7 @@ namespace ElvarenServer
             var typeId = string.IsNullOrEmpty(q["transactionTypeId"]) ? q["TypeId"].ToString() : q["transactionTypeId"].ToString();
             var filters = Filters(q);
             var matches = Transactions(caller, typeId, q["elementId"], q["OwnerId"])
-                .Where(t => filters.All(f => f.Column != "Status" || string.Equals(t.Status, f.Value?.ToString(), StringComparison.OrdinalIgnoreCase)))
+                .Where(t => filters.All(f => f.Column != "Status") || filters.Any(f => f.Column == "Status" && string.Equals(t.Status, f.Value?.ToString(), StringComparison.OrdinalIgnoreCase)))
                 .Where(t =>
                 {
                     var properties = _store.TransactionType(t.Tenant, t.TransactionTypeId)?.DataPropertyTypes.SelectMany(d => d.Flatten()).ToList() ?? new();

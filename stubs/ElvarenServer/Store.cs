@@ -248,7 +248,7 @@ namespace ElvarenServer
         /// displayFieldValues (listed values), groupedFieldValues (all values, grouped by how they are
         /// shown) and groupedPresentableFieldValues (the values of the collapsed card).
         /// </summary>
-        private void AddFieldValues(JsonObject o, List<PropertyType> types, Dictionary<string, JsonNode> values)
+        public void AddFieldValues(JsonObject o, List<PropertyType> types, Dictionary<string, JsonNode> values)
         {
             types ??= new();
             var all = types.SelectMany(d => d.Flatten()).ToList();
