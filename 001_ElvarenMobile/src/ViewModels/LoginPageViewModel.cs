@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
@@ -32,7 +33,7 @@ namespace Elvaren.Mobile.ViewModels
 
         public DelegateCommand LoginCommand => CreateCommand(async () =>
         {
-            await RunSafe(_identityService.SignInAsync(), LoadingType.PageBusy);
+            await RunSafe(SignIn(), LoadingType.PageBusy);
         });
 
         #endregion
@@ -70,6 +71,18 @@ namespace Elvaren.Mobile.ViewModels
         }
 
         #endregion
+
+        private async Task SignIn()
+        {
+            await _identityService.SignInAsync();
+
+            // Without the login flow the sign-in names no destination: back to the main page that
+            // opened the login.
+            if (GlobalSettings.Instance.SkipLoginFlow)
+            {
+                await NavigationService.GoBackAsync();
+            }
+        }
 
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
