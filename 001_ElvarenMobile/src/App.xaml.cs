@@ -30,6 +30,7 @@ using Elvaren.Mobile.Services.FileService;
 using Elvaren.Mobile.Services.Identity;
 using Elvaren.Mobile.Services.Operation;
 using Elvaren.Mobile.Services.Records;
+using Elvaren.Mobile.Services.RecordTypes;
 using Elvaren.Mobile.Services.Settings;
 using Elvaren.Mobile.Services.Tenant;
 using Elvaren.Mobile.Services.Transaction;
@@ -107,6 +108,7 @@ namespace Elvaren.Mobile
             containerRegistry.RegisterSingleton<ITenantService, TenantService>();
             containerRegistry.RegisterSingleton<IElementService, ElementService>();
             containerRegistry.RegisterSingleton<IElementTypeService, ElementTypeService>();
+            containerRegistry.RegisterSingleton<IRecordTypeService, RecordTypeService>();
             containerRegistry.RegisterSingleton<ITransactionService, TransactionService>();
             containerRegistry.RegisterSingleton<ITransactionTypeService, TransactionTypeService>();
             containerRegistry.RegisterSingleton<IOperationService, OperationService>();

@@ -91,10 +91,16 @@ namespace Elvaren.Mobile.ViewModels.Base
         });
 
         /// <summary>
-        /// Lets the user choose an option of the component from a searchable list.
+        /// Lets the user choose an option of the component from a searchable list; a picker also
+        /// runs it without a component on every selection change, which does nothing.
         /// </summary>
         public DelegateCommand<OptionsComponent> DisplayListPopUpPage => CreateCommand<OptionsComponent>(async (component) =>
         {
+            if (component == null)
+            {
+                return;
+            }
+
             await RunSafe(NavigationService.NavigateAsync("ListPopupPage", ("component", component)));
         });
 
