@@ -214,15 +214,16 @@ namespace AndroidHost
             switch (element)
             {
                 case Label label:
-                    if (!muted && LabelText(label).Length > 0)
+                    // A tappable span (a link within a text) is a line of its own; a text of such spans alone is shown as them.
+                    var spans = muted ? new List<Span>() : label.FormattedText?.Spans.Where(s => s.GestureRecognizers.Any()).ToList() ?? new List<Span>();
+                    if (!muted && LabelText(label).Length > 0 && (spans.Count == 0 || label.FormattedText.Spans.Except(spans).Any(s => !string.IsNullOrWhiteSpace(s.Text))))
                     {
                         Add(depth, "label", IconName(label.Text) ?? LabelText(label));
                     }
 
-                    // A tappable span (a link within a text) is a line of its own.
-                    foreach (var span in muted ? new List<Span>() : label.FormattedText?.Spans.Where(s => s.GestureRecognizers.Any()).ToList() ?? new List<Span>())
+                    foreach (var span in spans)
                     {
-                        Add(depth + 1, "tap", span.Text, () => span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(t => t.SendTapped(label)));
+                        Add(depth, "tap", span.Text, () => span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(t => t.SendTapped(label)));
                     }
 
                     return;

@@ -1,5 +1,5 @@
-// Stand-in for an on-device text recognizer (OCR), which no package served here offers: the text a photo shows
-// is kept beside it, one line a line, in "<photo>.txt" (e.g. label.png.txt), and that is what is recognized.
+// Stand-in for the phone's on-device text recognizer (OCR): the text a photo shows is kept beside it, one line a
+// line, in "<photo>.txt" (e.g. label.png.txt), and that is what is recognized.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using Microsoft.AppCenter.Crashes;
+using Xunit;
+
+namespace ElvarenMobile.Tests
+{
+    /// <summary>
+    /// The customer variants (no sign-in), news, customer centres, OCR lookup, connectivity and crash-report prompts.
+    /// </summary>
+    [Collection(nameof(ServerFixture))]
+    public class VariantTests : IDisposable
+    {
+        private readonly ServerFixture _server;
+
+        public VariantTests(ServerFixture server)
+        {
+            _server = server;
+            Elvaren.Mobile.GlobalSettings.Instance.SkipLoginFlow = true;
+            Elvaren.Mobile.GlobalSettings.Instance.NewsFeedEndpoint = server.BaseUrl + "/feed";
+        }
+
+        public void Dispose()
+        {
+            Elvaren.Mobile.GlobalSettings.Instance.SkipLoginFlow = false;
+            Environment.SetEnvironmentVariable("ELVAREN_POSITION", null);
+        }
+
+        [Theory]
+        [InlineData("MainPage", "Scan tag")]
+        [InlineData("Ess2MainPage", "News")]
+        [InlineData("BrameMexMainPage", "Enter inventory number")]
+        public void EachVariantStartsOnItsMainPage(string mainPage, string button)
+        {
+            using var phone = new Phone(mainPage);
+            Assert.StartsWith($"[{mainPage}]", phone.Screen);
+            Assert.Contains(button, phone.Screen);
+        }
+
+        [Fact]
+        public void Ess2AboutOpensTheAboutPageWhoseLinksReachTheDevice()
+        {
+            using var phone = new Phone("Ess2MainPage");
+            Assert.StartsWith("[Ess2AboutPage]", phone.Tap("About"));
+            Assert.Contains("device: dial 069000000", phone.Tap("0690-000 00"));
+        }
+
+        [Fact]
+        public void NewsListsTheFeedsItemsNewestFirstAndOpensOneInTheBrowser()
+        {
+            using var phone = new Phone("Ess2MainPage");
+            Assert.Matches(@"\[FeedListPage\] News[\s\S]*item: New service points in Sundsvall \| <p>From March[^\n]*\| 2025-02-20[\s\S]*item: Room booking[\s\S]*item: Opening hours",
+                phone.Tap("News"));
+            Assert.Contains($"device: browser {_server.BaseUrl}/feed/n-2", phone.Tap("Room booking"));
+        }
+
+        [Fact]
+        public void CustomerCentresShowTheOneNearestToTheDevice()
+        {
+            Environment.SetEnvironmentVariable("ELVAREN_POSITION", "55.7047,13.1910");
+            using var phone = new Phone("BrameMexMainPage");
+            phone.Tap("ToggleMasterDetailDrawer");
+            var screen = phone.Tap("Customer centres");
+            Assert.Matches(@"^\[BrameMexCcPage\][\s\S]*map: centre 55.6059,13.0007\n(\s+\d+\. pin: [^\n]+\n){4}\s+\d+\. label: Malmö\n", screen);
+            Assert.Contains("device: dial 040-000 00 40", phone.Tap("040-000 00 40"));
+        }
+
+        [Fact]
+        public void OcrPhotoOffersTheRecognizedLinesAndTheChosenCodeOpensItsElement()
+        {
+            var photo = Path.Combine(Path.GetTempPath(), $"label-{Guid.NewGuid():N}.png");
+            File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+            using var phone = new Phone("BrameMexMainPage");
+            phone.Tap("Enter inventory number");
+            Assert.Contains("camera: waiting for a photo", phone.Tap("Scan code"));
+            Assert.Contains("snackbar: No result", phone.Run("photo " + photo));
+
+            File.WriteAllLines(photo + ".txt", new[] { "Elvaren Demo AB", "", "  EL-1003 ", "EL-1003" });
+            phone.Tap("Scan code");
+            Assert.Matches(@"2\. item: Elvaren Demo AB\s+3\. item: EL-1003\n(?!\s+4\. item)", phone.Run("photo " + photo));
+            Assert.Matches(@"^\[DataObjectDetailsPage\][\s\S]*Ladder 3 m", phone.Tap("EL-1003"));
+        }
+
+        [Fact]
+        public void NetworkChangesShowTheirMessageOnTheCurrentPage()
+        {
+            using var phone = new Phone("Ess2MainPage");
+            try
+            {
+                Assert.Contains("snackbar: No internet connection", phone.Run("net off"));
+            }
+            finally
+            {
+                Assert.Contains("snackbar: You are back online", phone.Run("net on"));
+            }
+        }
+
+        [Theory]
+        [InlineData("Send", UserConfirmation.Send, 1)]
+        [InlineData("Always send", UserConfirmation.AlwaysSend, 1)]
+        [InlineData("Don't send", UserConfirmation.DontSend, 0)]
+        public void CrashReportChoiceReachesAppCenter(string choice, UserConfirmation confirmation, int sent)
+        {
+            // As a start in a new process after a crash: App Center not started yet, a report waiting.
+            typeof(Microsoft.AppCenter.AppCenter).GetProperty("Configured").SetValue(null, false);
+            Crashes.HasPendingReport = true;
+            var sentBefore = Crashes.SentReports;
+            using var phone = new Phone("BrameMexMainPage");
+            Assert.Contains("sheet: The app closed unexpectedly", phone.Screen);
+            Assert.StartsWith("[BrameMexMainPage]", phone.Tap(choice));
+            Assert.Equal(confirmation, Crashes.LastUserConfirmation);
+            Assert.Equal(sentBefore + sent, Crashes.SentReports);
+        }
+    }
+}
