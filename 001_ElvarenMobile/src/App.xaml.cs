@@ -70,8 +70,7 @@ namespace Elvaren.Mobile
 
             InitializeAppCenter();
 
-            _eventAggregator = Container.Resolve<IEventAggregator>();
-            _eventAggregator.GetEvent<AuthenticationEvent>().Subscribe(OnAuthentication);
+            Container.Resolve<IEventAggregator>().GetEvent<AuthenticationEvent>().Subscribe(OnAuthentication);
 
             await Navigate();
         }
