@@ -1,0 +1,100 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text.Json;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ElvarenMobile.Tests
+{
+    /// <summary>
+    /// The main page with the tenant's branding and buttons, the sites list, settings and the main report.
+    /// </summary>
+    [Collection(nameof(ServerFixture))]
+    public class MainPageTests
+    {
+        private readonly ServerFixture _server;
+
+        public MainPageTests(ServerFixture server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void MainPageShowsOneButtonPerServiceOfTheTenantAndTheActiveCount()
+        {
+            using var phone = new Phone();
+            var screen = phone.SignIn();
+
+            Assert.Matches(@"tap: f-logo-demo\n.*label: Ada Admin / Headquarters\n.*tap: Scan tag\n.*tap: Tool loan\n.*tap: Service\n.*tap: Room booking\n"
+                + $@".*tap: Ongoing loans\n.*label: {StartedTransactionsOfTheUser()}\n.*tap: Lists\n", screen);
+            Assert.Equal(Color.FromHex("#1E5AA8"), Application.Current.Resources["PrimaryColor"]);
+        }
+
+        [Fact]
+        public void ChoosingAnotherSiteShowsItOnTheMainPage()
+        {
+            using var phone = new Phone();
+            phone.SignIn();
+            phone.Tap("ToggleMasterDetailDrawer");
+            phone.Tap("Available sites");
+            Assert.Contains("radio: (x) ", phone.Run($"tap {phone.Device.Find("Depot") - 1}"));
+
+            Assert.Contains("Elvaren Demo / Depot", phone.Tap("Menu"));
+            Assert.Contains("Ada Admin / Depot", phone.Tap("Start page"));
+        }
+
+        [Fact]
+        public void ASettingsSwitchSurvivesARestart()
+        {
+            using var phone = new Phone();
+            phone.SignIn();
+            phone.Tap("ToggleMasterDetailDrawer");
+            phone.Tap("Settings");
+            var sound = phone.Device.Find("Use sound effects") + 1;
+            Assert.Contains($"{sound}. switch: on", phone.Run($"tap {sound}"));
+
+            phone.Restart();
+            phone.Tap("ToggleMasterDetailDrawer");
+            Assert.Contains($"{sound}. switch: on", phone.Tap("Settings"));
+        }
+
+        [Fact]
+        public void TheReportListsTheServicesAndShowsTheChosenOnesDescriptionAndStartEvents()
+        {
+            using var phone = new Phone("MainReportPage");
+            Assert.Matches(@"\[MainReportPage\].*\n.*item: Tool loan\n.*item: Service\n.*item: Room booking\n", phone.SignIn());
+            Assert.Matches(@"label: Service\n.*label: Report service work on a tool.\n.*label: Start service", phone.Tap("item: Service"));
+        }
+
+        [Fact]
+        public void ATenantWithManualCodeEntryAndNoActiveTransactionsButtonGetsItsOwnButtons()
+        {
+            Environment.SetEnvironmentVariable("ELVAREN_SIGNIN_USER", "north");
+            try
+            {
+                using var phone = new Phone();
+                var screen = phone.SignIn();
+                Assert.Matches(@"label: Nora North / Kiruna\n.*tap: Enter vehicle code\n.*tap: Vehicle inspection\n.*tap: Fleet\n.*tap: ToggleMasterDetailDrawer\n", screen);
+                Assert.DoesNotContain("Rented", screen);
+                Assert.StartsWith("[CodeEntryPage]", phone.Tap("Enter vehicle code"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ELVAREN_SIGNIN_USER", null);
+            }
+        }
+
+        /// <summary>The server's own count of the signed-in user's started transactions.</summary>
+        private int StartedTransactionsOfTheUser()
+        {
+            using var client = new HttpClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", SecureStorage.GetAsync("access_token").Result);
+            client.DefaultRequestHeaders.Add("X-Tenant", "demo");
+            var answer = JsonDocument.Parse(client.GetStringAsync(_server.BaseUrl + "/api/transactions/list?ownerId=u-admin&limit=1000").Result);
+            return answer.RootElement.GetProperty("data").EnumerateArray().Count(t => t.GetProperty("status").GetString() == "Started");
+        }
+    }
+}
