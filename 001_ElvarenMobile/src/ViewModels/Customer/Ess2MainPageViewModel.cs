@@ -124,7 +124,7 @@ namespace Elvaren.Mobile.ViewModels.Customer
 				// faults or is cancelled.
 				await LoadTenant(site)
 					.ContinueWith(async task =>
-						await LoadTransactionTypes(), TaskContinuationOptions.OnlyOnRanToCompletion);
+						await LoadTransactionTypes(), TaskContinuationOptions.OnlyOnRanToCompletion).Unwrap();
 			}
 
 			// Runs for signed-out users too, so they get the login button.
