@@ -1,10 +1,12 @@
 // Stand-in for the Microsoft.AppCenter, Microsoft.AppCenter.Analytics and Microsoft.AppCenter.Crashes packages,
 // which are not served here. Nothing leaves the machine: events, errors and the user's crash-report choice are
 // recorded in public static lists for the host and the tests. A crash report is pending when the environment
-// variable ELVAREN_PENDING_CRASH is set or Crashes.HasPendingReport is set to true.
+// variable ELVAREN_PENDING_CRASH is set or Crashes.HasPendingReport is set to true. Like the SDK, a service
+// switched off stays off across restarts (a marker file in the device's data folder, env ELVAREN_DATA).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Threading.Tasks;
 
 namespace Microsoft.AppCenter
@@ -24,6 +26,31 @@ namespace Microsoft.AppCenter
         }
     }
 
+    internal static class ServiceState
+    {
+        public static bool IsEnabled(string service) => !File.Exists(MarkerOf(service));
+
+        public static void SetEnabled(string service, bool enabled)
+        {
+            var marker = MarkerOf(service);
+            if (enabled)
+            {
+                File.Delete(marker);
+                return;
+            }
+
+            Directory.CreateDirectory(Path.GetDirectoryName(marker));
+            File.WriteAllText(marker, string.Empty);
+        }
+
+        private static string MarkerOf(string service)
+        {
+            var data = Environment.GetEnvironmentVariable("ELVAREN_DATA");
+            return Path.Combine(string.IsNullOrEmpty(data) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".elvaren") : data,
+                "appcenter-" + service + "-disabled");
+        }
+    }
+
     public static class AppCenterLog
     {
         public static void Debug(string tag, string message) => Trace.WriteLine($"{tag}: {message}", "Debug");
@@ -36,21 +63,19 @@ namespace Microsoft.AppCenter.Analytics
 {
     public static class Analytics
     {
-        private static bool _enabled = true;
-
         public static List<(string Name, IDictionary<string, string> Properties)> TrackedEvents { get; } = new List<(string, IDictionary<string, string>)>();
 
-        public static Task<bool> IsEnabledAsync() => Task.FromResult(_enabled);
+        public static Task<bool> IsEnabledAsync() => Task.FromResult(ServiceState.IsEnabled(nameof(Analytics)));
 
         public static Task SetEnabledAsync(bool enabled)
         {
-            _enabled = enabled;
+            ServiceState.SetEnabled(nameof(Analytics), enabled);
             return Task.CompletedTask;
         }
 
         public static void TrackEvent(string name, IDictionary<string, string> properties = null)
         {
-            if (!_enabled)
+            if (!ServiceState.IsEnabled(nameof(Analytics)))
             {
                 return;
             }
@@ -94,8 +119,6 @@ namespace Microsoft.AppCenter.Crashes
 
     public static class Crashes
     {
-        private static bool _enabled = true;
-
         public static event SendingErrorReportEventHandler SendingErrorReport;
         public static event SentErrorReportEventHandler SentErrorReport;
 #pragma warning disable CS0067 // nothing fails to send here
@@ -113,17 +136,17 @@ namespace Microsoft.AppCenter.Crashes
 
         public static List<(Exception Exception, IDictionary<string, string> Properties)> TrackedErrors { get; } = new List<(Exception, IDictionary<string, string>)>();
 
-        public static Task<bool> IsEnabledAsync() => Task.FromResult(_enabled);
+        public static Task<bool> IsEnabledAsync() => Task.FromResult(ServiceState.IsEnabled(nameof(Crashes)));
 
         public static Task SetEnabledAsync(bool enabled)
         {
-            _enabled = enabled;
+            ServiceState.SetEnabled(nameof(Crashes), enabled);
             return Task.CompletedTask;
         }
 
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
         {
-            if (!_enabled)
+            if (!ServiceState.IsEnabled(nameof(Crashes)))
             {
                 return;
             }
@@ -153,7 +176,7 @@ namespace Microsoft.AppCenter.Crashes
 
         internal static void ProcessPendingReport()
         {
-            if (!_enabled || !HasPendingReport)
+            if (!ServiceState.IsEnabled(nameof(Crashes)) || !HasPendingReport)
             {
                 return;
             }
