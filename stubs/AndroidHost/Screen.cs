@@ -283,6 +283,11 @@ namespace AndroidHost
                     Add(depth, "picker", $"{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < items.Count ? items[picker.SelectedIndex] : string.Empty)}".Trim(),
                         Enabled(picker, () => _choice = Tuple.Create(picker.Title, (IList<string>)items, (Action<int>)(i => picker.SelectedIndex = i))));
                     return;
+                case RefreshView refresh when refresh.Command != null:
+                    // Pulling the list down, as the renderer does (the view model's binding stays).
+                    Add(depth, "refresh", refresh.IsRefreshing ? "refreshing" : null, Enabled(refresh, () => ((IElementController)refresh).SetValueFromRenderer(RefreshView.IsRefreshingProperty, true)));
+                    WalkChildren(refresh, depth, muted);
+                    return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
                     {
@@ -421,6 +426,12 @@ namespace AndroidHost
             }
 
             _itemViews.AddOrUpdate(itemsView, views);
+            if (itemsView.RemainingItemsThreshold >= 0 && items.Count > 0)
+            {
+                // Scrolling down to the last items.
+                Add(depth, "scroll", "to the end", Enabled(itemsView, itemsView.SendRemainingItemsThresholdReached));
+            }
+
             WalkDecoration(itemsView, structured?.Footer, structured?.FooterTemplate, depth);
         }
 

@@ -120,6 +120,12 @@ namespace Elvaren.Mobile.ViewModels
                 _isReturning = returning;
             }
 
+            // An element saved on its edit page comes back with its new values.
+            if (parameters.TryGetValue("DataObject", out Models.Base.DataObjectBaseModel dataObject) && dataObject != null)
+            {
+                DataObject = dataObject;
+            }
+
             if (IsAuthenticated)
             {
                 if (parameters.TryGetValue("transactionType", out TransactionTypeModel currentTransactionType))

@@ -85,6 +85,7 @@ namespace Elvaren.Mobile.ViewModels
 
         public DelegateCommand RefreshCommand => CreateCommand(async () =>
         {
+            IsRefreshing = true;
             await RunSafe(LoadItems(true));
             IsRefreshing = false;
         });

@@ -169,7 +169,7 @@ namespace Elvaren.Mobile.ViewModels
             }
             else
             {
-                await NavigationService.GoBackAsync(new NavigationParameters { { "DataObject", saved } });
+                await NavigationService.GoBackAsync(new NavigationParameters { { "DataObject", saved }, { "isReturning", true } });
             }
         }
 

@@ -65,8 +65,8 @@ namespace Elvaren.Mobile.Controls.Components.Base
         }
 
         /// <summary>
-        /// One value per field, groups' fields included; a position field reads the current
-        /// position now.
+        /// One value per field but signatures, groups' fields included; a position field reads
+        /// the current position now.
         /// </summary>
         public async Task<IEnumerable<DataPropertyModel>> GetValuesAsync()
         {
@@ -76,6 +76,12 @@ namespace Elvaren.Mobile.Controls.Components.Base
                 if (component is DynamicContainerComponent container)
                 {
                     values.AddRange(await container.Form.GetValuesAsync());
+                    continue;
+                }
+
+                // A drawn signature is sent as a file; a blank pad keeps the stored one.
+                if (component is SignatureComponent)
+                {
                     continue;
                 }
 
