@@ -148,9 +148,12 @@ namespace Elvaren.Mobile.ViewModels.Base
             }
         }
 
+        /// <summary>
+        /// The form takes this page's place; the result page then opens the element again.
+        /// </summary>
         private Task NavigateToOperation(TransactionTypeModel transactionType, TransactionEventTypeModel eventType)
         {
-            return NavigationService.NavigateAsync("OperationCreatePage",
+            return NavigationService.NavigateAsync("../OperationCreatePage",
                 ("DataObject", DataObject),
                 ("transactionType", transactionType),
                 ("eventType", eventType),
