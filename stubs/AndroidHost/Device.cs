@@ -165,6 +165,7 @@ namespace AndroidHost
                         return error ?? $"{parts[1]} cannot be tapped";
                     }
 
+                    Unfocus();
                     tapped.Tap();
                     return null;
                 case "type":
@@ -174,6 +175,7 @@ namespace AndroidHost
                         return error ?? $"{parts[1]} takes no text";
                     }
 
+                    Unfocus();
                     typed.Type(parts.ElementAtOrDefault(2) ?? string.Empty);
                     return null;
                 case "back":

@@ -29,6 +29,8 @@ namespace AndroidHost
     {
         private readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         private readonly List<ZXingScannerView> _scanners = new List<ZXingScannerView>();
+        private readonly ConditionalWeakTable<VisualElement, string> _focusable = new ConditionalWeakTable<VisualElement, string>();
+        private VisualElement _focused;
         private List<ScreenLine> _lines;
         private StringBuilder _text;
         private Tuple<string, IList<string>, Action<int>> _choice;
@@ -201,6 +203,15 @@ namespace AndroidHost
                 return;
             }
 
+            if (element is VisualElement shown)
+            {
+                _focusable.GetValue(shown, v =>
+                {
+                    v.FocusChangeRequested += OnFocusChangeRequested;
+                    return string.Empty;
+                });
+            }
+
             var view = element as View;
             var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             if (taps?.Count > 0 && !(view is Button || view is ImageButton))
@@ -324,6 +335,27 @@ namespace AndroidHost
             }
 
             WalkChildren(element, depth, muted);
+        }
+
+        // As a renderer does: a view shown that asks for the focus gets it, and the view that had it loses it.
+        private void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs args)
+        {
+            if (args.Focus && _focused != sender)
+            {
+                Unfocus();
+            }
+
+            ((IElementController)sender).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, args.Focus);
+            _focused = args.Focus ? (VisualElement)sender : null;
+            args.Result = true;
+        }
+
+        // A person's tap or typing takes the focus from the view that had it.
+        private void Unfocus()
+        {
+            var focused = _focused;
+            _focused = null;
+            ((IElementController)focused)?.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
         private void WalkChildren(Element element, int depth, bool muted)
