@@ -29,7 +29,7 @@ namespace AndroidHost
     {
         private readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         private readonly List<ZXingScannerView> _scanners = new List<ZXingScannerView>();
-        private readonly ConditionalWeakTable<VisualElement, string> _focusable = new ConditionalWeakTable<VisualElement, string>();
+        private readonly ConditionalWeakTable<VisualElement, string> _rendered = new ConditionalWeakTable<VisualElement, string>();
         private VisualElement _focused;
         private List<ScreenLine> _lines;
         private StringBuilder _text;
@@ -205,9 +205,15 @@ namespace AndroidHost
 
             if (element is VisualElement shown)
             {
-                _focusable.GetValue(shown, v =>
+                _rendered.GetValue(shown, v =>
                 {
                     v.FocusChangeRequested += OnFocusChangeRequested;
+                    if (v is IScrollViewController scrollView)
+                    {
+                        // A scroll asked for ends at once.
+                        scrollView.ScrollToRequested += (sender, args) => scrollView.SendScrollFinished();
+                    }
+
                     return string.Empty;
                 });
             }
