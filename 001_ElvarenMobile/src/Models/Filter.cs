@@ -1,15 +1,19 @@
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
+using Prism.Mvvm;
 using Elvaren.Mobile.Common;
 
 namespace Elvaren.Mobile.Models
 {
     /// <summary>
-    /// One field of a filter page: a data (or display) property type and the value chosen for it.
+    /// One field of a filter page: a data (or display) property type and the value chosen for it
+    /// (shown again when an applied filter is restored).
     /// </summary>
-    public class Filter
+    public class Filter : BindableBase
     {
+        private object _value;
+
         public Filter(DataPropertyTypeModel dataPropertyType)
         {
             DataPropertyType = dataPropertyType;
@@ -28,7 +32,11 @@ namespace Elvaren.Mobile.Models
 
         public string Id { get; }
         public string Name { get; }
-        public object Value { get; set; }
+        public object Value
+        {
+            get => _value;
+            set => SetProperty(ref _value, value);
+        }
         public DataPropertyTypeModel DataPropertyType { get; }
         public DisplayPropertyTypeModel DisplayPropertyType { get; }
         public IEnumerable<ColorSelectOptionModel> Options { get; }

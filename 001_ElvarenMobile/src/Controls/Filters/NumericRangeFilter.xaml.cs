@@ -37,7 +37,7 @@ namespace Elvaren.Mobile.Controls.Filters
 		{
 			if (Range == null)
 			{
-				Range = new OpenRange();
+				Range = new OpenRange { Min = e.NewTextValue };
 			}
 			// This mutates the existing range in place, so OnRangeChanged does not run and the
 			// fields are not rewritten.
@@ -48,7 +48,7 @@ namespace Elvaren.Mobile.Controls.Filters
 		{
 			if (Range == null)
 			{
-				Range = new OpenRange();
+				Range = new OpenRange { Max = e.NewTextValue };
 			}
 			Range.Max = e.NewTextValue;
 		}
