@@ -21,7 +21,7 @@ namespace Elvaren.Mobile.Controls
         /// its red fill come from the XAML.
         /// </summary>
         public static readonly BindableProperty CountProperty =
-            BindableProperty.Create(nameof(Count), typeof(int), typeof(BadgeControl), 0, BindingMode.TwoWay, propertyChanged: OnCountChanged);
+            BindableProperty.Create(nameof(Count), typeof(int), typeof(BadgeControl), 0, BindingMode.OneWay, propertyChanged: OnCountChanged);
 
         public int Count
         {
