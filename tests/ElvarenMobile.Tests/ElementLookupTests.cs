@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Threading.Tasks;
 using StbImageWriteSharp;
 using Xunit;
 using ZXing;
@@ -86,7 +87,7 @@ namespace ElvarenMobile.Tests
         }
 
         [Fact]
-        public void TheDataRowsOfAnElementAreHandedToTheDevice()
+        public async Task TheDataRowsOfAnElementAreHandedToTheDevice()
         {
             using var phone = SignedIn();
             Scan(phone, "EL-1001");
@@ -99,7 +100,7 @@ namespace ElvarenMobile.Tests
             Assert.EndsWith("drill-manual.pdf", file);
             using (var client = new HttpClient())
             {
-                Assert.Equal(client.GetByteArrayAsync(_server.BaseUrl + "/files/f-drill-manual").Result, File.ReadAllBytes(file));
+                Assert.Equal(await client.GetByteArrayAsync(_server.BaseUrl + "/files/f-drill-manual"), File.ReadAllBytes(file));
             }
 
             Assert.Equal("https://tools.example.com/dx18", Device(phone.Tap("https://tools"), "browser "));
