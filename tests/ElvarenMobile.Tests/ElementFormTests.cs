@@ -153,7 +153,7 @@ namespace ElvarenMobile.Tests
         }
 
         [Fact]
-        public void TheListIsPagedUntilAPageComesBackShortAndAFilterStartsAgain()
+        public void TheListIsPagedUntilAPageComesBackShortAndASearchStartsAgain()
         {
             var service = new PagedElements(45);
             var facade = new AppServicesFacade(new SettingsService(), new EventAggregator(), new CacheService(Barrel.Current), null);
@@ -167,7 +167,11 @@ namespace ElvarenMobile.Tests
             Assert.Equal(Enumerable.Range(0, 45).Select(i => "e" + i), list.Items.Select(e => e.Id));
             Assert.Equal(new[] { 0, 20, 40 }, service.Skips);
 
-            facade.EventAggregator.GetEvent<FilterEvent>().Publish(new TypeFilterParameters { TypeId = "et-x", SearchCriteria = "e4" });
+            // Another list's filter is not taken.
+            facade.EventAggregator.GetEvent<FilterEvent>().Publish(new TypeFilterParameters { TypeId = "tt-x" });
+            Assert.Equal(3, service.Skips.Count);
+
+            list.SearchCommand.Execute("e4");
             Assert.Equal(0, service.Skips.Last());
             Assert.Equal(20, list.Items.Count);
             Assert.Equal("e4", service.Filters.Last().SearchCriteria);

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Prism.Commands;
-using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;
 using Elvaren.Mobile.Common;
@@ -35,7 +34,6 @@ namespace Elvaren.Mobile.ViewModels
         private ElementModel _selectedItem;
         private bool _isRefreshing;
         private bool _isLoading;
-        private SubscriptionToken _filterToken;
 
         #endregion
 
@@ -72,8 +70,12 @@ namespace Elvaren.Mobile.ViewModels
             await RunSafe(NavigationService.NavigateAsync("ElementSavePage"), LoadingType.PageBusy);
         });
 
+        /// <summary>
+        /// The list listens for a filter only while its own filter page is open.
+        /// </summary>
         public DelegateCommand ShowFilterCommand => CreateCommand(async () =>
         {
+            EventAggregator.GetEvent<FilterEvent>().Subscribe(OnFilter);
             await RunSafe(NavigationService.NavigateAsync("ElementFilterPage", ("ElementTypes", _elementTypes), ("Filter", Filter)), LoadingType.PageBusy);
         });
 
@@ -127,13 +129,18 @@ namespace Elvaren.Mobile.ViewModels
             }
 
             Title = TransactionType?.Name ?? Title;
-            _filterToken = EventAggregator.GetEvent<FilterEvent>().Subscribe(OnFilter);
             _ = RunSafe(LoadData(), LoadingType.PageBusy);
+        }
+
+        public override void OnNavigatedTo(INavigationParameters parameters)
+        {
+            base.OnNavigatedTo(parameters);
+            EventAggregator.GetEvent<FilterEvent>().Unsubscribe(OnFilter);
         }
 
         public override void Destroy()
         {
-            EventAggregator.GetEvent<FilterEvent>().Unsubscribe(_filterToken);
+            EventAggregator.GetEvent<FilterEvent>().Unsubscribe(OnFilter);
             base.Destroy();
         }
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
-using Elvaren.Mobile.Common;
 using Elvaren.Mobile.Controls.Components.Base;
 using Elvaren.Mobile.Services.Base;
 using Elvaren.Mobile.ViewModels.Base;
