@@ -112,7 +112,7 @@ namespace Elvaren.Mobile.ViewModels
                     StatusMessage = AppResources.ResourceManager.GetString(transaction.Status.ToString()),
                     Description = transaction.Title
                 };
-                await NavigationService.NavigateAsync("../ResultPage", ("result", result), ("DataObject", DataObject));
+                await NavigationService.NavigateAsync("../ResultPage", ("result", result), ("DataObject", DataObject), ("transactionType", _transactionType));
             }
             finally
             {

@@ -17,6 +17,7 @@ namespace Elvaren.Mobile.ViewModels
     {
         private ResultModel _result;
         private DataObjectBaseModel _dataObject;
+        private TransactionTypeModel _transactionType;
 
         public ResultModel Result
         {
@@ -37,13 +38,17 @@ namespace Elvaren.Mobile.ViewModels
 
             Result = parameters.GetValue<ResultModel>("result");
             _dataObject = parameters.GetValue<DataObjectBaseModel>("DataObject");
+            _transactionType = parameters.GetValue<TransactionTypeModel>("transactionType");
         }
 
+        /// <summary>
+        /// The element opens again in the service the operation was of.
+        /// </summary>
         private Task ExecuteCompleteCommand()
         {
             if (_dataObject?.IsElement == true)
             {
-                return NavigationService.NavigateAsync("../DataObjectDetailsPage", ("DataObject", _dataObject), ("isReturning", true));
+                return NavigationService.NavigateAsync("../DataObjectDetailsPage", ("DataObject", _dataObject), ("transactionType", _transactionType), ("isReturning", true));
             }
 
             return NavigationService.NavigateAsync($"/MainMenuPage/NavigationPage/{GlobalSettings.Instance.MainPage}");
