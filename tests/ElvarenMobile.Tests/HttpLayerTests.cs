@@ -87,7 +87,9 @@ namespace ElvarenMobile.Tests
                 SkipCount = false,
                 Filters = new[] { new DataFilter { Column = "Status", Value = TransactionStatus.Started } }
             });
-            Assert.Equal(2, started.FilteredCount);
+            // Other tests start transactions too: the count is that of all the started ones.
+            var all = await transactions.GetPagedListAsync(new TypeFilterParameters { Limit = 1000, Filters = new[] { new DataFilter { Column = "Status", Value = TransactionStatus.Started } } });
+            Assert.Equal(all.Items.Count(), started.FilteredCount);
             Assert.Single(started.Items);
         }
 
