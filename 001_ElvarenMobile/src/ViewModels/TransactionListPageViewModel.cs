@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Prism.Commands;
-using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;
 using Elvaren.Mobile.Common;
@@ -37,7 +36,6 @@ namespace Elvaren.Mobile.ViewModels
 
         private readonly ITransactionTypeService _transactionTypeService;
         private readonly ICacheService _cache;
-        private readonly SubscriptionToken _filterToken;
 
         #endregion
 
@@ -113,8 +111,6 @@ namespace Elvaren.Mobile.ViewModels
         {
             _transactionTypeService = transactionTypeService;
             _cache = appServicesFacade.Cache;
-            // The filter page goes back after publishing, and the list reloads as it shows again.
-            _filterToken = EventAggregator.GetEvent<FilterEvent>().Subscribe(filter => Filter = filter);
         }
 
         #endregion
@@ -146,6 +142,7 @@ namespace Elvaren.Mobile.ViewModels
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
+            EventAggregator.GetEvent<FilterEvent>().Unsubscribe(OnFilter);
 
             if (_isActiveTransactionsPage)
             {
@@ -157,7 +154,7 @@ namespace Elvaren.Mobile.ViewModels
 
         public override void Destroy()
         {
-            EventAggregator.GetEvent<FilterEvent>().Unsubscribe(_filterToken);
+            EventAggregator.GetEvent<FilterEvent>().Unsubscribe(OnFilter);
             base.Destroy();
         }
 
@@ -202,12 +199,18 @@ namespace Elvaren.Mobile.ViewModels
             }
         }
 
+        /// <summary>
+        /// The filter page publishes its filter, then goes back; the list listens only while its own filter page is open.
+        /// </summary>
+        private void OnFilter(TypeFilterParameters filter) => Filter = filter;
+
         private async Task ExecuteShowFilterCommand()
         {
             IList<TransactionTypeModel> transactionTypes = TransactionType == null
                 ? (await _transactionTypeService.GetTransactionTypesAsync()).ToList()
                 : new List<TransactionTypeModel> { TransactionType };
 
+            EventAggregator.GetEvent<FilterEvent>().Subscribe(OnFilter);
             await NavigationService.NavigateAsync("TransactionFilterPage",
                 ("Filter", Filter),
                 ("TransactionTypes", transactionTypes),
