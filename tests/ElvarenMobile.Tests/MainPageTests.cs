@@ -42,8 +42,7 @@ namespace ElvarenMobile.Tests
             phone.Tap("Available sites");
             Assert.Contains("radio: (x) ", phone.Run($"tap {phone.Device.Find("Depot") - 1}"));
 
-            Assert.Contains("Elvaren Demo / Depot", phone.Tap("Menu"));
-            Assert.Contains("Ada Admin / Depot", phone.Tap("Start page"));
+            Assert.Contains("Ada Admin / Depot", phone.Tap("Go back"));
         }
 
         [Fact]

@@ -49,10 +49,12 @@ namespace ElvarenMobile.Tests
                 ("Start page", "BrameMexMainPage", "Enter inventory number")
             })
             {
-                phone.Tap(phone.Screen.Contains("ToggleMasterDetailDrawer") ? "ToggleMasterDetailDrawer" : "menu: Menu");
+                phone.Tap("ToggleMasterDetailDrawer");
                 var screen = phone.Tap(entry);
                 Assert.StartsWith($"[{page}]", screen);
                 Assert.Contains(text, screen);
+                // Each page opens above the main page and goes back to it.
+                Assert.StartsWith("[BrameMexMainPage]", page == "BrameMexMainPage" ? screen : phone.Run("back"));
             }
         }
 

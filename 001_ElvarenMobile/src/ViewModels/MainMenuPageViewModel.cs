@@ -78,7 +78,10 @@ namespace Elvaren.Mobile.ViewModels
         public DelegateCommand<MenuItemModel> NavigateCommand => CreateCommand<MenuItemModel>(async (item) =>
         {
             IsPresented = false;
-            await RunSafe(NavigationService.NavigateAsync($"NavigationPage/{item.Page}", item.Parameters), LoadingType.PageBusy);
+            // Pages other than the main page open above it, so their back button returns to it.
+            var mainPage = GlobalSettings.Instance.MainPage;
+            var route = item.Page == mainPage ? item.Page : $"{mainPage}/{item.Page}";
+            await RunSafe(NavigationService.NavigateAsync($"NavigationPage/{route}", item.Parameters), LoadingType.PageBusy);
         });
 
         public DelegateCommand SignInOrOutCommand => CreateCommand(async () =>
