@@ -68,16 +68,15 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void OcrPhotoOffersTheRecognizedLinesAndTheChosenCodeOpensItsElement()
         {
-            var photo = Path.Combine(Path.GetTempPath(), $"label-{Guid.NewGuid():N}.png");
-            File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+            // Data/ocr-label.png shows "Elvaren Demo AB" above "EL-1003" printed twice; Data/ocr-blank.png no text.
+            var data = Path.Combine(AppContext.BaseDirectory, "Data");
             using var phone = new Phone("BrameMexMainPage");
             phone.Tap("Enter inventory number");
             Assert.Contains("camera: waiting for a photo", phone.Tap("Scan code"));
-            Assert.Contains("snackbar: No result", phone.Run("photo " + photo));
+            Assert.Contains("snackbar: No result", phone.Run("photo " + Path.Combine(data, "ocr-blank.png")));
 
-            File.WriteAllLines(photo + ".txt", new[] { "Elvaren Demo AB", "", "  EL-1003 ", "EL-1003" });
             phone.Tap("Scan code");
-            Assert.Matches(@"2\. item: Elvaren Demo AB\s+3\. item: EL-1003\n(?!\s+4\. item)", phone.Run("photo " + photo));
+            Assert.Matches(@"2\. item: Elvaren Demo AB\s+3\. item: EL-1003\n(?!\s+4\. item)", phone.Run("photo " + Path.Combine(data, "ocr-label.png")));
             Assert.Matches(@"^\[DataObjectDetailsPage\][\s\S]*Ladder 3 m", phone.Tap("EL-1003"));
         }
 
