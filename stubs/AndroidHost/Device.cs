@@ -24,6 +24,7 @@ namespace AndroidHost
         private static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
         private static readonly TimeSpan OperationsGrace = TimeSpan.FromSeconds(3);
         private static readonly TimeSpan Cap = TimeSpan.FromSeconds(15);
+        private static int _idleWorkers = int.MaxValue;
 
         private readonly List<object> _dialogs = new List<object>();
         private readonly List<string> _output = new List<string>();
@@ -44,6 +45,10 @@ namespace AndroidHost
         public void Start()
         {
             HttpTracker.Install();
+            // The caller blocks a pool thread while it waits (so do test runners): the app's pool work is not to
+            // wait for the pool to grow.
+            ThreadPool.GetMinThreads(out var workers, out var ports);
+            ThreadPool.SetMinThreads(Math.Max(workers, 16), ports);
             _loop = new MainLoop();
             DeviceHost.MainContext = _loop;
             DeviceHost.DataDirectory = null;
@@ -139,6 +144,8 @@ namespace AndroidHost
                 WaitIdle();
             }
 
+            // A snack bar shown now goes with the app (it is static: the next start would see it).
+            SnackBarHost.Dismiss(null);
             MediaHost.PhotoRequested -= OnPhotoRequested;
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
@@ -278,21 +285,50 @@ namespace AndroidHost
 
         private bool WaitsForPerson() => PendingDialog() != null || SnackBarHost.Current != null || MediaHost.IsWaiting || _askedPath != null;
 
-        // Quiet: no work queued or running on the main thread, no HTTP request in flight, no timer due soon,
-        // nothing new for a short while, and no async method still running unless the app waits for the person.
+        private static int BusyWorkers()
+        {
+            ThreadPool.GetMaxThreads(out var max, out _);
+            ThreadPool.GetAvailableThreads(out var available, out _);
+            return max - available;
+        }
+
+        // Quiet: no work queued or running on the main thread or the thread pool, no HTTP request in flight, no
+        // timer due soon, nothing new for a short while, and no async method still running unless the app waits
+        // for the person.
         private void WaitIdle()
         {
             var start = DateTime.UtcNow;
+            var poolActivity = DateTime.MinValue;
+            var poolSettled = start;
+            var wasPoolBusy = false;
             while (_loop != null && DateTime.UtcNow - start < Cap)
             {
                 Thread.Sleep(20);
                 var now = DateTime.UtcNow;
+                // Thread-pool work (ContinueWith, ConfigureAwait(false) chains) is queued or keeps more workers busy
+                // than when quiet (workers busy beyond the grace block for good: the test runner's); seen twice in a
+                // row, as the runner's own short ticks are not.
+                var busy = BusyWorkers();
+                if (busy <= _idleWorkers || now - poolSettled > OperationsGrace)
+                {
+                    _idleWorkers = busy;
+                    poolSettled = now;
+                }
+
+                var poolBusy = busy > _idleWorkers || ThreadPool.PendingWorkItemCount > 0;
+                if (poolBusy && wasPoolBusy)
+                {
+                    poolActivity = now;
+                }
+
+                wasPoolBusy = poolBusy;
+
                 if (_loop.IsBusy || HttpTracker.InFlight > 0)
                 {
                     continue;
                 }
 
-                var last = _loop.LastActivity > HttpTracker.LastChange ? _loop.LastActivity : HttpTracker.LastChange;
+                var last = new[] { _loop.LastActivity, HttpTracker.LastChange, poolActivity }.Max();
                 if (now - last < Quiet || _loop.NextTimer - now < TimeSpan.FromSeconds(1))
                 {
                     continue;

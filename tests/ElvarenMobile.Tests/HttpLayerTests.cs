@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using MonkeyCache.SQLite;
@@ -12,6 +13,7 @@ using Elvaren.Mobile.Services.Identity;
 using Elvaren.Mobile.Services.Settings;
 using Elvaren.Mobile.Services.Transaction;
 using Elvaren.Mobile.Refit;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace ElvarenMobile.Tests
@@ -28,6 +30,8 @@ namespace ElvarenMobile.Tests
 
         public HttpLayerTests(ServerFixture server)
         {
+            // A data folder of its own: no session, tenant or setting left by another test's phone.
+            DeviceHost.DataDirectory = Path.Combine(Path.GetTempPath(), "elvaren-http-" + Guid.NewGuid().ToString("N"));
             _facade = new AppServicesFacade(new SettingsService(), new EventAggregator(), new CacheService(Barrel.Current), null);
             _facade.Cache.RemoveAll(true);
             _elements = new ElementService(_facade, new ApiService<IElementApi>());
