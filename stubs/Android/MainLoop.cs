@@ -22,9 +22,6 @@ namespace Android.OS
         /// <summary>Gets the loop that runs the app's main thread.</summary>
         public static MainLoop Current { get; private set; }
 
-        /// <summary>Receives what the app's code threw on the main thread (default: standard error).</summary>
-        public Action<Exception> Error { get; set; } = e => Console.Error.WriteLine("! " + e);
-
         /// <summary>Raised on this thread each time the posted work has run out (as Android's idle handlers).</summary>
         public event Action Idle;
 
@@ -177,7 +174,8 @@ namespace Android.OS
             }
             catch (Exception e)
             {
-                Error?.Invoke(e);
+                // What the app's code threw on the main thread goes to standard error.
+                Console.Error.WriteLine("! " + e);
             }
         }
 

@@ -44,12 +44,6 @@ namespace AndroidHost
             var chain = new List<Page>();
             if (popups.Count > 0)
             {
-                foreach (var popup in popups)
-                {
-                    // A popup runs on the platform as its page does (so its alerts show).
-                    popup.IsPlatformEnabled = true;
-                }
-
                 chain.Add(popups[popups.Count - 1]);
             }
             else
@@ -198,7 +192,7 @@ namespace AndroidHost
         // muted: inside a tappable view or a list item, whose line already carries the texts and images.
         private void Walk(Element element, int depth, bool muted)
         {
-            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
+            if (IsHidden(element))
             {
                 return;
             }
@@ -441,19 +435,20 @@ namespace AndroidHost
                 }
 
                 views[item] = itemView;
+                var text = TextOf(itemView);
                 if (itemsView is CarouselView || (itemsView as SelectableItemsView)?.SelectionMode != SelectionMode.None)
                 {
-                    Add(depth, "item", TextOf(itemView) ?? string.Empty, Enabled(itemsView, () => Select(itemsView, item)));
+                    Add(depth, "item", text ?? string.Empty, Enabled(itemsView, () => Select(itemsView, item)));
                     Walk(itemView, depth + 1, true);
                 }
-                else if (Tappables(itemView).ToList() is var tappables && tappables.Count == 1 && TextOf(tappables[0]) == TextOf(itemView))
+                else if (Tappables(itemView).ToList() is var tappables && tappables.Count == 1 && TextOf(tappables[0]) == text)
                 {
                     // An item whose text all sits in one tappable view is shown as that view.
                     Walk(itemView, depth, true);
                 }
                 else
                 {
-                    Add(depth, "item", TextOf(itemView) ?? string.Empty);
+                    Add(depth, "item", text ?? string.Empty);
                     Walk(itemView, depth + 1, true);
                 }
             }
@@ -528,6 +523,8 @@ namespace AndroidHost
 
         private static Action Enabled(VisualElement element, Action action) => element.IsEnabled ? action : null;
 
+        private static bool IsHidden(Element element) => element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0);
+
         // The texts of the visible labels in a view, joined in reading order.
         private static string TextOf(object content)
         {
@@ -538,7 +535,7 @@ namespace AndroidHost
 
         private static void Collect(Element element, List<string> texts)
         {
-            if (element == null || (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0)))
+            if (element == null || IsHidden(element))
             {
                 return;
             }
@@ -561,7 +558,7 @@ namespace AndroidHost
 
         private static IEnumerable<View> Tappables(Element element)
         {
-            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
+            if (IsHidden(element))
             {
                 return Enumerable.Empty<View>();
             }

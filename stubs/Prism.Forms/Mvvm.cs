@@ -40,11 +40,6 @@ namespace Prism.Mvvm
             OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
         }
 
-        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
-        {
-            OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
-        }
-
         protected virtual void OnPropertyChanged(PropertyChangedEventArgs args)
         {
             PropertyChanged?.Invoke(this, args);
@@ -151,14 +146,6 @@ namespace Prism.Events
             }
         }
 
-        public virtual bool Contains(SubscriptionToken token)
-        {
-            lock (_subscriptions)
-            {
-                return _subscriptions.Any(s => s.Token == token);
-            }
-        }
-
         protected SubscriptionToken InternalSubscribe(Delegate action)
         {
             var token = new SubscriptionToken();
@@ -179,14 +166,6 @@ namespace Prism.Events
                 {
                     _subscriptions.RemoveAt(index);
                 }
-            }
-        }
-
-        protected bool InternalContains(Delegate action)
-        {
-            lock (_subscriptions)
-            {
-                return _subscriptions.Any(s => s.Action.Equals(action));
             }
         }
 
@@ -211,11 +190,6 @@ namespace Prism.Events
             InternalUnsubscribe(subscriber);
         }
 
-        public virtual bool Contains(Action subscriber)
-        {
-            return InternalContains(subscriber);
-        }
-
         public virtual void Publish()
         {
             foreach (var subscriber in Subscribers<Action>())
@@ -235,11 +209,6 @@ namespace Prism.Events
         public virtual void Unsubscribe(Action<TPayload> subscriber)
         {
             InternalUnsubscribe(subscriber);
-        }
-
-        public virtual bool Contains(Action<TPayload> subscriber)
-        {
-            return InternalContains(subscriber);
         }
 
         public virtual void Publish(TPayload payload)

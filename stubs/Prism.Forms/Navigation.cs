@@ -56,16 +56,6 @@ namespace Prism
         protected abstract void RegisterTypes(IContainerRegistry containerRegistry);
 
         protected abstract void OnInitialized();
-
-        protected override void OnResume()
-        {
-            base.OnResume();
-        }
-
-        protected override void OnSleep()
-        {
-            base.OnSleep();
-        }
     }
 }
 
@@ -73,10 +63,6 @@ namespace Prism.Common
 {
     public interface IParameters : IEnumerable<KeyValuePair<string, object>>
     {
-        int Count { get; }
-
-        IEnumerable<string> Keys { get; }
-
         void Add(string key, object value);
 
         bool ContainsKey(string key);
@@ -98,10 +84,6 @@ namespace Prism.Navigation
     public class NavigationParameters : INavigationParameters
     {
         private readonly List<KeyValuePair<string, object>> _entries = new List<KeyValuePair<string, object>>();
-
-        public int Count => _entries.Count;
-
-        public IEnumerable<string> Keys => _entries.Select(e => e.Key);
 
         public void Add(string key, object value)
         {
@@ -710,11 +692,9 @@ namespace Prism.Services
             return Top().DisplayActionSheet(title, cancelButton, destroyButton, otherButtons);
         }
 
-        /// <summary>The top page; a popup the platform has not taken up yet hands over to the page below.</summary>
         private static Page Top()
         {
-            var page = Screen.TopPage() ?? throw new InvalidOperationException("No page is shown.");
-            return page.IsPlatformEnabled ? page : Screen.Leaf(Screen.Root()) ?? page;
+            return Screen.TopPage() ?? throw new InvalidOperationException("No page is shown.");
         }
     }
 }

@@ -90,6 +90,8 @@ namespace Rg.Plugins.Popup.Services
                 // The popup joins the application so it finds application resources, as a shown page does.
                 page.Parent = Application.Current;
                 _stack.Add(page);
+                // The platform takes the popup up as it shows it (so its alerts show).
+                page.IsPlatformEnabled = true;
                 page.SendAppearing();
                 return Task.CompletedTask;
             }
