@@ -20,14 +20,10 @@ namespace ElvarenMobile.Tests
     [Collection(nameof(ServerFixture))]
     public class ElementFormTests
     {
-        public ElementFormTests(ServerFixture server)
-        {
-        }
-
         [Fact]
         public void TheListShowsTheTypesElementsAndASearchAndAFilterNarrowIt()
         {
-            using var phone = SignedIn();
+            using var phone = Phone.SignedIn();
             var screen = phone.Tap("Service");
             Assert.StartsWith("[ElementListPage] Service", screen);
             Assert.Contains("Cordless drill", screen);
@@ -40,7 +36,7 @@ namespace ElvarenMobile.Tests
             Assert.Contains("Cordless drill", phone.Type("search", ""));
 
             Assert.StartsWith("[ElementFilterPage]", phone.Tap("icon F236"));
-            TypeBelow(phone, "label: Weight", "2");
+            phone.TypeBelow("label: Weight", "2");
             phone.Type("entry (To)", "5");
             screen = phone.Tap("Apply filter");
             Assert.StartsWith("[ElementListPage]", screen);
@@ -61,20 +57,20 @@ namespace ElvarenMobile.Tests
             var code = "NEW-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var photo = Path.Combine(Path.GetTempPath(), $"photo-{Guid.NewGuid():N}.png");
             File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAIAAAAmkwkpAAAAEElEQVR4nGM4IScHRwzEcQCxYxBBO0tjggAAAABJRU5ErkJggg=="));
-            using var phone = SignedIn();
+            using var phone = Phone.SignedIn();
             phone.Tap("Service");
             Assert.StartsWith("[ElementSavePage]", phone.Tap("toolbar: Add"));
-            TypeBelow(phone, "label: Code", code);
-            TypeBelow(phone, "label: Serial number", "SN-" + code);
+            phone.TypeBelow("label: Code", code);
+            phone.TypeBelow("label: Serial number", "SN-" + code);
             phone.Tap("picker: Choose an item");
             phone.Tap("choice: Worn");
             phone.Tap("button: Add");
             Assert.Contains("camera: waiting for a photo", phone.Tap("Take a photo"));
             Assert.Contains("button: " + Path.GetFileName(photo), phone.Run("photo " + photo));
-            phone.Run($"type {Line(phone, "signature: blank")} 10,10 40,20 70,10");
+            phone.Run($"type {phone.Line("signature: blank")} 10,10 40,20 70,10");
 
             Assert.StartsWith("[FormPopupPage]", phone.Tap("button: Supplier"));
-            TypeBelow(phone, "label: Supplier name", "ACME AB");
+            phone.TypeBelow("label: Supplier name", "ACME AB");
             Assert.Contains("Supplier name: ACME AB", phone.Tap("button: Submit"));
 
             var screen = phone.Tap("button: Submit");
@@ -89,7 +85,7 @@ namespace ElvarenMobile.Tests
             screen = phone.Tap("EditElement");
             Assert.Contains("entry: SN-" + code, screen);
             Assert.Contains("picker: Choose an item: Worn", screen);
-            TypeBelow(phone, "label: Serial number", "SN-2");
+            phone.TypeBelow("label: Serial number", "SN-2");
             screen = phone.Tap("button: Submit");
             Assert.StartsWith("[DataObjectDetailsPage]", screen);
             Assert.Contains($"{code} | Serial number | SN-2 | Condition | Worn", screen);
@@ -100,16 +96,16 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void ARequiredFieldLeftEmptyBlocksTheSubmitWithItsMessage()
         {
-            using var phone = SignedIn();
+            using var phone = Phone.SignedIn();
             phone.Tap("Service");
             phone.Tap("toolbar: Add");
-            TypeBelow(phone, "label: Code", "EL-1002");
+            phone.TypeBelow("label: Code", "EL-1002");
             var screen = phone.Tap("button: Submit");
             Assert.StartsWith("[ElementSavePage]", screen);
             Assert.Matches(@"label: Serial number\n\s*\d+\. entry\n\s*\d+\. label: This field is required\.", screen);
 
             // Filled in, the message goes; the server still refuses a code in use.
-            Assert.DoesNotContain("This field is required.", TypeBelow(phone, "label: Serial number", "SN-X"));
+            Assert.DoesNotContain("This field is required.", phone.TypeBelow("label: Serial number", "SN-X"));
             screen = phone.Tap("button: Submit");
             Assert.StartsWith("[ElementSavePage]", screen);
             Assert.Contains("snackbar: Error code 409", screen);
@@ -118,12 +114,12 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void ALongOptionListIsChosenFromAListThatTypingNarrows()
         {
-            using var phone = SignedIn();
+            using var phone = Phone.SignedIn();
             phone.Tap("Room booking");
             phone.Tap("toolbar: Add");
             phone.Tap("picker: Choose a category");
             phone.Tap("choice: Meeting room");
-            var screen = phone.Run($"tap {Line(phone, "label: Office") + 1}");
+            var screen = phone.Run($"tap {phone.Line("label: Office") + 1}");
             Assert.StartsWith("[ListPopupPage]", screen);
             Assert.Equal(12, screen.Split('\n').Count(l => l.Contains(". item: ")));
 
@@ -138,18 +134,10 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void APlainUserCannotAddAnElement()
         {
-            Environment.SetEnvironmentVariable("ELVAREN_SIGNIN_USER", "user");
-            try
-            {
-                using var phone = SignedIn();
-                var screen = phone.Tap("Service");
-                Assert.Contains("Cordless drill", screen);
-                Assert.DoesNotContain("toolbar: Add", screen);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("ELVAREN_SIGNIN_USER", null);
-            }
+            using var phone = Phone.SignedIn(user: "user");
+            var screen = phone.Tap("Service");
+            Assert.Contains("Cordless drill", screen);
+            Assert.DoesNotContain("toolbar: Add", screen);
         }
 
         [Fact]
@@ -176,24 +164,6 @@ namespace ElvarenMobile.Tests
             Assert.Equal(20, list.Items.Count);
             Assert.Equal("e4", service.Filters.Last().SearchCriteria);
         }
-
-        private static Phone SignedIn()
-        {
-            var phone = new Phone();
-            phone.SignIn();
-            return phone;
-        }
-
-        private static int Line(Phone phone, string text)
-        {
-            phone.Device.Screen();
-            var line = phone.Device.Find(text);
-            Assert.True(line > 0, $"'{text}' is not on the screen:\n{phone.Screen}");
-            return line;
-        }
-
-        /// <summary>Types into the entry under a label.</summary>
-        private static string TypeBelow(Phone phone, string label, string value) => phone.Run($"type {Line(phone, label) + 1} {value}");
 
         /// <summary>Element pages of a type with the given number of elements.</summary>
         private sealed class PagedElements : IElementService, IElementTypeService

@@ -23,7 +23,7 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void ScanningAKnownCodeShowsTheElementAndItsServices()
         {
-            using var phone = SignedIn();
+            using var phone = Phone.SignedIn();
             var screen = Scan(phone, "EL-1001");
             Assert.StartsWith("[DataObjectDetailsPage] Tool", screen);
             Assert.Contains("Cordless drill", screen);
@@ -38,7 +38,7 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void AnUnknownCodeOffersAnAdminToAddIt()
         {
-            using var phone = SignedIn();
+            using var phone = Phone.SignedIn();
             var screen = Scan(phone, "NO-SUCH-" + Guid.NewGuid().ToString("N"));
             Assert.StartsWith("[NoElementResultPage]", screen);
             Assert.Contains("button: Add", screen);
@@ -48,7 +48,7 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void ATypedCodeShowsTheElementAndAnEmptyCodeIsRefused()
         {
-            using var phone = SignedIn();
+            using var phone = Phone.SignedIn();
             phone.Tap("Scan tag");
             phone.Tap("ShowTextEntry");
             Assert.StartsWith("[CodeEntryPage]", phone.Type("(Code)", ""));
@@ -62,34 +62,26 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void APlainUserClosesTheNoResultPopupAndScansOnButSeesNoRestrictedImage()
         {
-            Environment.SetEnvironmentVariable("ELVAREN_SIGNIN_USER", "user");
-            try
-            {
-                using var phone = SignedIn();
-                var screen = Scan(phone, "NO-SUCH-CODE");
-                Assert.DoesNotContain("button: Add", screen);
-                Assert.Contains("scanner: scanning", phone.Tap("Close"));
+            using var phone = Phone.SignedIn(user: "user");
+            var screen = Scan(phone, "NO-SUCH-CODE");
+            Assert.DoesNotContain("button: Add", screen);
+            Assert.Contains("scanner: scanning", phone.Tap("Close"));
 
-                // A link code ends in the element's code.
-                Assert.Contains("Circular saw", phone.Run("scan " + Qr("https://tags.example/EL-1002")));
-                phone.Run("back");
+            // A link code ends in the element's code.
+            Assert.Contains("Circular saw", phone.Run("scan " + Qr("https://tags.example/EL-1002")));
+            phone.Run("back");
 
-                Scan(phone, "EL-1001");
-                phone.Tap("Cordless drill");
-                Assert.Contains("not authorized", phone.Tap("f-drill-inspection"));
-                phone.Tap("Ok");
-                Assert.StartsWith("[DisplayImagePage]", phone.Tap("f-drill-photo"));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("ELVAREN_SIGNIN_USER", null);
-            }
+            Scan(phone, "EL-1001");
+            phone.Tap("Cordless drill");
+            Assert.Contains("not authorized", phone.Tap("f-drill-inspection"));
+            phone.Tap("Ok");
+            Assert.StartsWith("[DisplayImagePage]", phone.Tap("f-drill-photo"));
         }
 
         [Fact]
         public async Task TheDataRowsOfAnElementAreHandedToTheDevice()
         {
-            using var phone = SignedIn();
+            using var phone = Phone.SignedIn();
             Scan(phone, "EL-1001");
             phone.Tap("Cordless drill");
 
@@ -112,13 +104,6 @@ namespace ElvarenMobile.Tests
             Assert.StartsWith("[MessagePage]", screen);
             Assert.Contains("Service interval: every six months", screen);
             Assert.StartsWith("[DataObjectDetailsPage]", phone.Tap("Close"));
-        }
-
-        private static Phone SignedIn()
-        {
-            var phone = new Phone();
-            phone.SignIn();
-            return phone;
         }
 
         private static string Scan(Phone phone, string code)

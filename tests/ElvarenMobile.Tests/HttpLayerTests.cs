@@ -28,7 +28,7 @@ namespace ElvarenMobile.Tests
         private readonly AppServicesFacade _facade;
         private readonly ElementService _elements;
 
-        public HttpLayerTests(ServerFixture server)
+        public HttpLayerTests()
         {
             // A data folder of its own: no session, tenant or setting left by another test's phone.
             DeviceHost.DataDirectory = Path.Combine(Path.GetTempPath(), "elvaren-http-" + Guid.NewGuid().ToString("N"));
@@ -37,13 +37,7 @@ namespace ElvarenMobile.Tests
             _elements = new ElementService(_facade, new ApiService<IElementApi>());
         }
 
-        private async Task SignInAsync()
-        {
-            if (!Elvaren.Mobile.Helpers.ApplicationHelper.IsAuthenticated())
-            {
-                await new IdentityService(_facade).SignInAsync();
-            }
-        }
+        private Task SignInAsync() => new IdentityService(_facade).SignInAsync();
 
         private async Task SignOutLocallyAsync()
         {

@@ -1,9 +1,7 @@
-using System;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text.Json;
-using Xamarin.Essentials;
+using Elvaren.Mobile.Services.Base;
 using Xamarin.Forms;
 using Xunit;
 
@@ -36,11 +34,10 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void ChoosingAnotherSiteShowsItOnTheMainPage()
         {
-            using var phone = new Phone();
-            phone.SignIn();
+            using var phone = Phone.SignedIn();
             phone.Tap("ToggleMasterDetailDrawer");
             phone.Tap("Available sites");
-            Assert.Contains("radio: (x) ", phone.Run($"tap {phone.Device.Find("Depot") - 1}"));
+            Assert.Contains("radio: (x) ", phone.Run($"tap {phone.Line("Depot") - 1}"));
 
             Assert.Contains("Ada Admin / Depot", phone.Tap("Go back"));
         }
@@ -48,11 +45,10 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void ASettingsSwitchSurvivesARestart()
         {
-            using var phone = new Phone();
-            phone.SignIn();
+            using var phone = Phone.SignedIn();
             phone.Tap("ToggleMasterDetailDrawer");
             phone.Tap("Settings");
-            var sound = phone.Device.Find("Use sound effects") + 1;
+            var sound = phone.Line("Use sound effects") + 1;
             Assert.Contains($"{sound}. switch: on", phone.Run($"tap {sound}"));
 
             phone.Restart();
@@ -71,27 +67,17 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void ATenantWithManualCodeEntryAndNoActiveTransactionsButtonGetsItsOwnButtons()
         {
-            Environment.SetEnvironmentVariable("ELVAREN_SIGNIN_USER", "north");
-            try
-            {
-                using var phone = new Phone();
-                var screen = phone.SignIn();
-                Assert.Matches(@"label: Nora North / Kiruna\n.*tap: Enter vehicle code\n.*tap: Vehicle inspection\n.*tap: Fleet\n.*tap: ToggleMasterDetailDrawer\n", screen);
-                Assert.DoesNotContain("Rented", screen);
-                Assert.StartsWith("[CodeEntryPage]", phone.Tap("Enter vehicle code"));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("ELVAREN_SIGNIN_USER", null);
-            }
+            using var phone = new Phone(user: "north");
+            var screen = phone.SignIn();
+            Assert.Matches(@"label: Nora North / Kiruna\n.*tap: Enter vehicle code\n.*tap: Vehicle inspection\n.*tap: Fleet\n.*tap: ToggleMasterDetailDrawer\n", screen);
+            Assert.DoesNotContain("Rented", screen);
+            Assert.StartsWith("[CodeEntryPage]", phone.Tap("Enter vehicle code"));
         }
 
         /// <summary>The server's own count of the signed-in user's started transactions.</summary>
         private int StartedTransactionsOfTheUser()
         {
-            using var client = new HttpClient();
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", SecureStorage.GetAsync("access_token").Result);
-            client.DefaultRequestHeaders.Add("X-Tenant", "demo");
+            using var client = new HttpClient(new DelegatedHttpClientHandler());
             var answer = JsonDocument.Parse(client.GetStringAsync(_server.BaseUrl + "/api/transactions/list?ownerId=u-admin&limit=1000").Result);
             return answer.RootElement.GetProperty("data").EnumerateArray().Count(t => t.GetProperty("status").GetString() == "Started");
         }

@@ -7,10 +7,6 @@ namespace ElvarenMobile.Tests
     [Collection(nameof(ServerFixture))]
     public class SignInTests
     {
-        public SignInTests(ServerFixture server)
-        {
-        }
-
         [Fact]
         public void SignInThenSignOutFromTheMenu()
         {
@@ -30,18 +26,17 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void RestartWithStoredSessionOpensTheMainRoute()
         {
-            using var phone = new Phone();
-            phone.SignIn();
+            using var phone = Phone.SignedIn();
             phone.Restart();
-            Assert.StartsWith("[MainPage]", phone.Screen);
-            Assert.Contains("Ada Admin", phone.Screen);
+            var screen = phone.Screen;
+            Assert.StartsWith("[MainPage]", screen);
+            Assert.Contains("Ada Admin", screen);
         }
 
         [Fact]
         public void EachMenuEntryOpensItsPage()
         {
-            using var phone = new Phone("BrameMexMainPage");
-            phone.SignIn();
+            using var phone = Phone.SignedIn("BrameMexMainPage");
             foreach (var (entry, page, text) in new[]
             {
                 ("Available sites", "SitesListPage", "Depot"), ("Settings", "SettingsPage", "Clear cache"),

@@ -5,16 +5,13 @@ namespace ElvarenMobile.Tests
     [Collection(nameof(ServerFixture))]
     public class StartTests
     {
-        public StartTests(ServerFixture server)
-        {
-        }
-
         [Fact]
         public void LaunchShowsTheLoginPage()
         {
             using var phone = new Phone();
-            Assert.StartsWith("[LoginPage]", phone.Screen);
-            Assert.Contains("Log in", phone.Screen);
+            var screen = phone.Screen;
+            Assert.StartsWith("[LoginPage]", screen);
+            Assert.Contains("Log in", screen);
         }
     }
 }

@@ -10,10 +10,6 @@ namespace ElvarenMobile.Tests
     [Collection(nameof(ServerFixture))]
     public class TransactionTests
     {
-        public TransactionTests(ServerFixture server)
-        {
-        }
-
         [Fact]
         public void AStartReportedOnAnElementIsAStartedTransactionInTheActiveListAndItsCount()
         {
@@ -41,8 +37,7 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void TheDetailsShowTheEventsInOrderAndAnEventOpensWithItsValues()
         {
-            using var phone = new Phone();
-            phone.SignIn();
+            using var phone = Phone.SignedIn();
             var fault = Unique("Cord frayed");
             var note = Unique("Cord ordered");
             StartService(phone, "EL-1004", fault);
@@ -66,8 +61,7 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void FinishingATransactionMovesItFromTheActiveListToTheCompletedOnes()
         {
-            using var phone = new Phone();
-            phone.SignIn();
+            using var phone = Phone.SignedIn();
             var fault = Unique("Switch sticks");
             StartService(phone, "EL-1003", fault);
 
@@ -83,13 +77,13 @@ namespace ElvarenMobile.Tests
             Assert.DoesNotContain(fault, phone.Tap("tap: Open service jobs"));
             // Each status checked is one more that matches.
             phone.Tap("icon F236");
-            phone.Run($"tap {phone.Device.Find("label: Completed") - 1}");
+            phone.Run($"tap {phone.Line("label: Completed") - 1}");
             screen = phone.Tap("Apply filter");
             Assert.Contains(fault, screen);
             Assert.Contains("Disc guard cracked", screen);
 
             phone.Tap("icon F236");
-            phone.Run($"tap {phone.Device.Find("label: Started") - 1}");
+            phone.Run($"tap {phone.Line("label: Started") - 1}");
             screen = phone.Tap("Apply filter");
             Assert.Contains(fault, screen);
             Assert.DoesNotContain("Disc guard cracked", screen);
@@ -98,8 +92,7 @@ namespace ElvarenMobile.Tests
         [Fact]
         public void AServiceChosenOnTheActivePageKeepsToTheUsersStartedTransactions()
         {
-            using var phone = new Phone();
-            phone.SignIn();
+            using var phone = Phone.SignedIn();
             phone.Tap("Ongoing loans");
             phone.Tap("icon F236");
             Assert.DoesNotContain("Filter by status", phone.Tap("picker:"));
@@ -124,7 +117,7 @@ namespace ElvarenMobile.Tests
         /// <summary>Types the text under the field's label and submits the form.</summary>
         private static string Report(Phone phone, string field, string text)
         {
-            phone.Run($"type {phone.Device.Find("label: " + field) + 1} {text}");
+            phone.TypeBelow("label: " + field, text);
             return phone.Tap("button: Report");
         }
 

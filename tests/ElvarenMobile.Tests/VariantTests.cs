@@ -33,8 +33,9 @@ namespace ElvarenMobile.Tests
         public void EachVariantStartsOnItsMainPage(string mainPage, string button)
         {
             using var phone = new Phone(mainPage);
-            Assert.StartsWith($"[{mainPage}]", phone.Screen);
-            Assert.Contains(button, phone.Screen);
+            var screen = phone.Screen;
+            Assert.StartsWith($"[{mainPage}]", screen);
+            Assert.Contains(button, screen);
         }
 
         [Fact]
