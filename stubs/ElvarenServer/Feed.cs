@@ -3,11 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text.Json;
-using System.Text.Json.Nodes;
 using System.Xml.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -20,10 +17,9 @@ namespace ElvarenServer
 
         public record NewsItem(string Id, string Title, string Description, DateTimeOffset PublishDate);
 
-        public Feed(string dataPath)
+        public Feed(List<NewsItem> items)
         {
-            _items = JsonNode.Parse(File.ReadAllText(dataPath))?["news"]?.Deserialize<List<NewsItem>>(new JsonSerializerOptions(JsonSerializerDefaults.Web))
-                ?? new List<NewsItem>();
+            _items = items ?? new List<NewsItem>();
         }
 
         public void Map(WebApplication app)

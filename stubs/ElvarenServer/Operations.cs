@@ -3,7 +3,6 @@
 // An event type's fields are the "dataPropertyTypes" of its entry in data.json; the values given are kept on the event.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -70,15 +69,10 @@ namespace ElvarenServer
         /// </summary>
         private async Task<IResult> Submit(HttpContext c)
         {
-            JsonObject request;
-            try
+            var (request, error) = await ApiRequest(c);
+            if (error != null)
             {
-                var form = await c.Request.ReadFormAsync();
-                request = JsonNode.Parse(form["apiRequest"].ToString()) as JsonObject;
-            }
-            catch (Exception e) when (e is InvalidOperationException or IOException or JsonException)
-            {
-                return Error(400, "The request has no valid 'apiRequest' part.");
+                return error;
             }
 
             return Call(c, false, caller =>

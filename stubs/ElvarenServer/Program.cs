@@ -47,7 +47,7 @@ namespace ElvarenServer
 
             identity.Map(app);
             new Api(store, identity).Map(app);
-            new Feed(Arg("--data") ?? Path.Combine(AppContext.BaseDirectory, "data.json")).Map(app);
+            new Feed(store.Data.News).Map(app);
             return app;
         }
     }
@@ -167,11 +167,7 @@ namespace ElvarenServer
             var reservated = Bool(q["IsReservated"]);
             var matches = _store.Data.Elements
                 .Where(e => e.Tenant == caller.Tenant && (string.IsNullOrEmpty(typeId) || e.ElementTypeId == typeId))
-                .Where(e =>
-                {
-                    var properties = _store.ElementType(e.Tenant, e.ElementTypeId)?.DataPropertyTypes.SelectMany(d => d.Flatten()).ToList() ?? new();
-                    return filters.All(f => properties.FirstOrDefault(d => d.Id == f.Column) is not PropertyType d || _store.MatchesFilter(d, e.Values, f.Value));
-                })
+                .Where(e => MatchesFilters(_store.ElementType(e.Tenant, e.ElementTypeId), e.Values, filters))
                 .Where(e => string.IsNullOrEmpty(from) || string.IsNullOrEmpty(to) || e.Reservations.Any(r => Store.Overlaps(r, from, to)) == reservated)
                 .OrderBy(e => e.Title)
                 .Select(e => _store.ElementModel(e, false))
@@ -185,11 +181,7 @@ namespace ElvarenServer
             var filters = Filters(q);
             var matches = Transactions(caller, typeId, q["elementId"], q["OwnerId"])
                 .Where(t => filters.All(f => f.Column != "Status") || filters.Any(f => f.Column == "Status" && string.Equals(t.Status, f.Value?.ToString(), StringComparison.OrdinalIgnoreCase)))
-                .Where(t =>
-                {
-                    var properties = _store.TransactionType(t.Tenant, t.TransactionTypeId)?.DataPropertyTypes.SelectMany(d => d.Flatten()).ToList() ?? new();
-                    return filters.All(f => properties.FirstOrDefault(d => d.Id == f.Column) is not PropertyType d || _store.MatchesFilter(d, t.Values, f.Value));
-                })
+                .Where(t => MatchesFilters(_store.TransactionType(t.Tenant, t.TransactionTypeId), t.Values, filters))
                 .Select(t => _store.TransactionModel(t, false))
                 .Where(m => _store.MatchesSearch(m, q["SearchCriteria"]));
             return Ok(PageModel(matches, q));
@@ -202,6 +194,16 @@ namespace ElvarenServer
                     && (string.IsNullOrEmpty(elementId) || t.ElementId == elementId)
                     && (string.IsNullOrEmpty(ownerId) || t.OwnerId == ownerId))
                 .OrderByDescending(t => t.Events.Select(e => e["executedAt"]?.ToString()).Max());
+
+        /// <summary>
+        /// Whether the values pass every filter on a field of the type (its groups' fields included); a filter on
+        /// any other column passes.
+        /// </summary>
+        private bool MatchesFilters(ObjectType type, Dictionary<string, JsonNode> values, List<Filter> filters)
+        {
+            var properties = type?.DataPropertyTypes.SelectMany(d => d.Flatten()).ToList() ?? new();
+            return filters.All(f => properties.FirstOrDefault(d => d.Id == f.Column) is not PropertyType d || _store.MatchesFilter(d, values, f.Value));
+        }
 
         private JsonObject PageModel(IEnumerable<JsonObject> matches, IQueryCollection q)
         {
@@ -220,15 +222,10 @@ namespace ElvarenServer
         /// </summary>
         private async Task<IResult> Save(HttpContext c, string id)
         {
-            JsonObject request;
-            try
+            var (request, error) = await ApiRequest(c);
+            if (error != null)
             {
-                var form = await c.Request.ReadFormAsync();
-                request = JsonNode.Parse(form["apiRequest"].ToString()) as JsonObject;
-            }
-            catch (Exception e) when (e is InvalidOperationException or IOException or JsonException)
-            {
-                return Error(400, "The request has no valid 'apiRequest' part.");
+                return error;
             }
 
             return Call(c, false, caller =>
@@ -401,6 +398,23 @@ namespace ElvarenServer
             .Where(f => f != null)
             .Select(f => new Filter(Store.Prop(f, "Column")?.ToString(), Store.Prop(f, "Value")?.DeepClone()))
             .ToList();
+
+        /// <summary>
+        /// The multipart part "apiRequest" as a JSON object (null when it is no object); error is the 400 answer when
+        /// the form or the part cannot be read.
+        /// </summary>
+        private static async Task<(JsonObject Request, IResult Error)> ApiRequest(HttpContext c)
+        {
+            try
+            {
+                var form = await c.Request.ReadFormAsync();
+                return (JsonNode.Parse(form["apiRequest"].ToString()) as JsonObject, null);
+            }
+            catch (Exception e) when (e is InvalidOperationException or IOException or JsonException)
+            {
+                return (null, Error(400, "The request has no valid 'apiRequest' part."));
+            }
+        }
 
         private JsonNode Relative(JsonNode value) =>
             value is JsonValue v && v.TryGetValue(out string s) && s.StartsWith(_store.BaseUrl + "/files/") ? s[_store.BaseUrl.Length..] : value;

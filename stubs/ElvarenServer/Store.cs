@@ -20,6 +20,7 @@ namespace ElvarenServer
         public List<ObjectType> TransactionTypes { get; set; } = new();
         public List<Transaction> Transactions { get; set; } = new();
         public List<StoredFile> Files { get; set; } = new();
+        public List<Feed.NewsItem> News { get; set; } = new();
     }
 
     public class Client

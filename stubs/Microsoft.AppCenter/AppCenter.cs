@@ -1,8 +1,8 @@
 // Stand-in for the Microsoft.AppCenter, Microsoft.AppCenter.Analytics and Microsoft.AppCenter.Crashes packages,
-// which are not served here. Nothing leaves the machine: events, errors and the user's crash-report choice are
-// recorded in public static lists for the host and the tests. A crash report is pending when the environment
-// variable ELVAREN_PENDING_CRASH is set or Crashes.HasPendingReport is set to true. Like the SDK, a service
-// switched off stays off across restarts (a marker file in the device's data folder, env ELVAREN_DATA).
+// which are not served here. Nothing leaves the machine: tracked events and errors are dropped; the user's
+// crash-report choice and the count of sent reports are kept for the tests. A crash report is pending when the
+// environment variable ELVAREN_PENDING_CRASH is set or Crashes.HasPendingReport is set to true. Like the SDK, a
+// service switched off stays off across restarts (a marker file in the device's data folder, env ELVAREN_DATA).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -43,12 +43,7 @@ namespace Microsoft.AppCenter
             File.WriteAllText(marker, string.Empty);
         }
 
-        private static string MarkerOf(string service)
-        {
-            var data = Environment.GetEnvironmentVariable("ELVAREN_DATA");
-            return Path.Combine(string.IsNullOrEmpty(data) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".elvaren") : data,
-                "appcenter-" + service + "-disabled");
-        }
+        private static string MarkerOf(string service) => Path.Combine(DataFolder.FromEnvironment(), "appcenter-" + service + "-disabled");
     }
 
     public static class AppCenterLog
@@ -63,8 +58,6 @@ namespace Microsoft.AppCenter.Analytics
 {
     public static class Analytics
     {
-        public static List<(string Name, IDictionary<string, string> Properties)> TrackedEvents { get; } = new List<(string, IDictionary<string, string>)>();
-
         public static Task<bool> IsEnabledAsync() => Task.FromResult(ServiceState.IsEnabled(nameof(Analytics)));
 
         public static Task SetEnabledAsync(bool enabled)
@@ -75,15 +68,6 @@ namespace Microsoft.AppCenter.Analytics
 
         public static void TrackEvent(string name, IDictionary<string, string> properties = null)
         {
-            if (!ServiceState.IsEnabled(nameof(Analytics)))
-            {
-                return;
-            }
-
-            lock (TrackedEvents)
-            {
-                TrackedEvents.Add((name, properties));
-            }
         }
     }
 }
@@ -134,8 +118,6 @@ namespace Microsoft.AppCenter.Crashes
         /// <summary>Reports sent so far (the pending report once the user lets it go).</summary>
         public static int SentReports { get; private set; }
 
-        public static List<(Exception Exception, IDictionary<string, string> Properties)> TrackedErrors { get; } = new List<(Exception, IDictionary<string, string>)>();
-
         public static Task<bool> IsEnabledAsync() => Task.FromResult(ServiceState.IsEnabled(nameof(Crashes)));
 
         public static Task SetEnabledAsync(bool enabled)
@@ -146,15 +128,6 @@ namespace Microsoft.AppCenter.Crashes
 
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
         {
-            if (!ServiceState.IsEnabled(nameof(Crashes)))
-            {
-                return;
-            }
-
-            lock (TrackedErrors)
-            {
-                TrackedErrors.Add((exception, properties));
-            }
         }
 
         public static void NotifyUserConfirmation(UserConfirmation userConfirmation)

@@ -13,7 +13,6 @@ namespace MonkeyCache
     {
         void Add<T>(string key, T data, TimeSpan expireIn);
         T Get<T>(string key);
-        bool Exists(string key);
         bool IsExpired(string key);
         IEnumerable<string> GetKeys();
         void Empty(params string[] key);
@@ -41,16 +40,7 @@ namespace MonkeyCache.SQLite
             _db.CreateTable<Banana>();
         }
 
-        private static string DefaultPath()
-        {
-            var root = Environment.GetEnvironmentVariable("ELVAREN_DATA");
-            if (string.IsNullOrEmpty(root))
-            {
-                root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".elvaren");
-            }
-
-            return Path.Combine(root, ApplicationId, "Barrel.sqlite");
-        }
+        private static string DefaultPath() => Path.Combine(DataFolder.FromEnvironment(), ApplicationId, "Barrel.sqlite");
 
         public void Add<T>(string key, T data, TimeSpan expireIn)
         {
@@ -75,14 +65,6 @@ namespace MonkeyCache.SQLite
             }
 
             return banana == null ? default : JsonConvert.DeserializeObject<T>(banana.Contents);
-        }
-
-        public bool Exists(string key)
-        {
-            lock (_lock)
-            {
-                return _db.Find<Banana>(key) != null;
-            }
         }
 
         public bool IsExpired(string key)

@@ -62,8 +62,6 @@ namespace Plugin.Media
     {
         public bool IsCameraAvailable => true;
 
-        public bool IsTakePhotoSupported => true;
-
         public bool IsPickPhotoSupported => true;
 
         public Task<bool> Initialize() => Task.FromResult(true);
@@ -110,8 +108,6 @@ namespace Plugin.Media.Abstractions
     public interface IMedia
     {
         bool IsCameraAvailable { get; }
-
-        bool IsTakePhotoSupported { get; }
 
         bool IsPickPhotoSupported { get; }
 

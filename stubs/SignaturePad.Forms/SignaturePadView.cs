@@ -13,8 +13,7 @@ namespace SignaturePad.Forms
 {
     public enum SignatureImageFormat
     {
-        Png,
-        Jpeg
+        Png
     }
 
     public class SignaturePadView : Grid
@@ -25,8 +24,6 @@ namespace SignaturePad.Forms
         private readonly List<Point[]> _strokes = new List<Point[]>();
 
         public event EventHandler StrokeCompleted;
-
-        public event EventHandler Cleared;
 
         public Color StrokeColor
         {
@@ -61,15 +58,11 @@ namespace SignaturePad.Forms
             StrokeCompleted?.Invoke(this, EventArgs.Empty);
         }
 
-        public void Clear()
-        {
-            _strokes.Clear();
-            Cleared?.Invoke(this, EventArgs.Empty);
-        }
+        public void Clear() => _strokes.Clear();
 
         /// <summary>
-        /// Draws the strokes (null when blank). Cropped to the strokes, else the pad's size; nothing is scaled, so
-        /// keepAspectRatio changes nothing.
+        /// Draws the strokes as a PNG cropped to them (null when blank); nothing is scaled, so shouldCrop and
+        /// keepAspectRatio change nothing.
         /// </summary>
         public Task<Stream> GetImageStreamAsync(SignatureImageFormat format, bool shouldCrop = true, bool keepAspectRatio = true)
         {
@@ -80,16 +73,14 @@ namespace SignaturePad.Forms
 
             var points = _strokes.SelectMany(stroke => stroke).ToList();
             var pad = Math.Max(1, (int)Math.Ceiling(StrokeWidth));
-            var left = shouldCrop ? points.Min(p => p.X) - pad : 0;
-            var top = shouldCrop ? points.Min(p => p.Y) - pad : 0;
-            var right = shouldCrop || Width <= 0 ? points.Max(p => p.X) + pad : Width;
-            var bottom = shouldCrop || Height <= 0 ? points.Max(p => p.Y) + pad : Height;
+            var left = points.Min(p => p.X) - pad;
+            var top = points.Min(p => p.Y) - pad;
+            var right = points.Max(p => p.X) + pad;
+            var bottom = points.Max(p => p.Y) + pad;
             var width = Math.Max(1, (int)Math.Ceiling(right - left));
             var height = Math.Max(1, (int)Math.Ceiling(bottom - top));
 
-            var background = BackgroundColor.IsDefault
-                ? (format == SignatureImageFormat.Png ? Color.Transparent : Color.White)
-                : BackgroundColor;
+            var background = BackgroundColor.IsDefault ? Color.Transparent : BackgroundColor;
             var pixels = new byte[width * height * 4];
             for (var i = 0; i < pixels.Length; i += 4)
             {
@@ -114,15 +105,7 @@ namespace SignaturePad.Forms
             }
 
             var stream = new MemoryStream();
-            var writer = new ImageWriter();
-            if (format == SignatureImageFormat.Png)
-            {
-                writer.WritePng(pixels, width, height, ColorComponents.RedGreenBlueAlpha, stream);
-            }
-            else
-            {
-                writer.WriteJpg(pixels, width, height, ColorComponents.RedGreenBlueAlpha, stream, 90);
-            }
+            new ImageWriter().WritePng(pixels, width, height, ColorComponents.RedGreenBlueAlpha, stream);
 
             stream.Position = 0;
             return Task.FromResult<Stream>(stream);

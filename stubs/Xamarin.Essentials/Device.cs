@@ -3,7 +3,6 @@
 // the app's name and version come from the app's assembly.
 using System;
 using System.Reflection;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
@@ -47,8 +46,6 @@ namespace Xamarin.Essentials
 
     public static class MainThread
     {
-        public static bool IsMainThread => DeviceHost.MainContext == null || SynchronizationContext.Current == DeviceHost.MainContext;
-
         /// <summary>Posts the action to DeviceHost.MainContext (without one it runs at once).</summary>
         public static void BeginInvokeOnMainThread(Action action)
         {
@@ -62,13 +59,6 @@ namespace Xamarin.Essentials
                 context.Post(_ => action(), null);
             }
         }
-
-        public static Task InvokeOnMainThreadAsync(Action action) =>
-            InvokeOnMainThreadAsync(() =>
-            {
-                action();
-                return Task.CompletedTask;
-            });
 
         public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
         {
@@ -101,8 +91,6 @@ namespace Xamarin.Essentials
         public static DevicePlatform Android { get; } = new DevicePlatform("Android");
 
         public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
-
-        public static DevicePlatform Unknown { get; } = new DevicePlatform("Unknown");
 
         public bool Equals(DevicePlatform other) => _name == other._name;
 

@@ -22,18 +22,7 @@ namespace Xamarin.Essentials
 
         public static string DataDirectory
         {
-            get
-            {
-                if (_dataDirectory == null)
-                {
-                    var fromEnvironment = Environment.GetEnvironmentVariable("ELVAREN_DATA");
-                    _dataDirectory = string.IsNullOrEmpty(fromEnvironment)
-                        ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".elvaren")
-                        : fromEnvironment;
-                }
-
-                return _dataDirectory;
-            }
+            get => _dataDirectory ??= DataFolder.FromEnvironment();
             set => _dataDirectory = value;
         }
 

@@ -58,15 +58,11 @@ namespace Xamarin.Essentials
 
     public class OpenFileRequest
     {
-        public string Title { get; set; }
-
         public ReadOnlyFile File { get; set; }
     }
 
     public static class Launcher
     {
-        public static Task OpenAsync(string uri) => OpenAsync(new Uri(uri));
-
         public static Task OpenAsync(Uri uri)
         {
             DeviceHost.Send("open-uri " + uri.AbsoluteUri);
@@ -94,8 +90,6 @@ namespace Xamarin.Essentials
     public static class Browser
     {
         public static Task OpenAsync(string uri) => OpenAsync(new Uri(uri), BrowserLaunchMode.SystemPreferred);
-
-        public static Task OpenAsync(Uri uri) => OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
 
         public static Task OpenAsync(Uri uri, BrowserLaunchMode launchMode)
         {
@@ -186,18 +180,13 @@ namespace Xamarin.Essentials
         }
     }
 
-    public class PickOptions
-    {
-        public string PickerTitle { get; set; }
-    }
-
     public static class FilePicker
     {
         /// <summary>Asks the host for a path; null (cancelled) gives null.</summary>
-        public static async Task<FileResult> PickAsync(PickOptions options = null)
+        public static async Task<FileResult> PickAsync()
         {
             var ask = DeviceHost.AskPath;
-            var path = ask == null ? null : await ask(options?.PickerTitle ?? "file");
+            var path = ask == null ? null : await ask("file");
             if (string.IsNullOrEmpty(path))
             {
                 return null;

@@ -23,26 +23,12 @@ namespace Xamarin.Essentials
         Best
     }
 
+    /// <summary>The position is known at once: accuracy and timeout change nothing.</summary>
     public class GeolocationRequest
     {
-        public GeolocationRequest()
-        {
-        }
-
-        public GeolocationRequest(GeolocationAccuracy accuracy)
-        {
-            DesiredAccuracy = accuracy;
-        }
-
         public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout)
         {
-            DesiredAccuracy = accuracy;
-            Timeout = timeout;
         }
-
-        public GeolocationAccuracy DesiredAccuracy { get; set; }
-
-        public TimeSpan Timeout { get; set; }
     }
 
     public class Location
@@ -50,26 +36,15 @@ namespace Xamarin.Essentials
         private const double EarthRadiusKm = 6371.0;
         private const double KmPerMile = 1.609344;
 
-        public Location()
-        {
-        }
-
         public Location(double latitude, double longitude)
         {
             Latitude = latitude;
             Longitude = longitude;
-            Timestamp = DateTimeOffset.UtcNow;
         }
 
         public double Latitude { get; set; }
 
         public double Longitude { get; set; }
-
-        public double? Altitude { get; set; }
-
-        public double? Accuracy { get; set; }
-
-        public DateTimeOffset Timestamp { get; set; }
 
         public static double CalculateDistance(Location locationStart, Location locationEnd, DistanceUnits units)
         {
@@ -82,9 +57,6 @@ namespace Xamarin.Essentials
             var km = 2 * EarthRadiusKm * Math.Asin(Math.Min(1, Math.Sqrt(a)));
             return units == DistanceUnits.Miles ? km / KmPerMile : km;
         }
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "Latitude: {0}, Longitude: {1}, Altitude: {2}", Latitude, Longitude, Altitude);
     }
 
     public static class Geolocation
@@ -92,10 +64,6 @@ namespace Xamarin.Essentials
         private const string DefaultPosition = "59.3293,18.0686";
 
         public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(CurrentPosition());
-
-        public static Task<Location> GetLocationAsync() => GetLocationAsync(new GeolocationRequest());
-
-        public static Task<Location> GetLocationAsync(GeolocationRequest request) => GetLocationAsync(request, CancellationToken.None);
 
         public static Task<Location> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken)
         {

@@ -28,14 +28,6 @@ namespace Xamarin.Essentials
             }
         }
 
-        public bool Contains(string key)
-        {
-            lock (this)
-            {
-                return Values.ContainsKey(key);
-            }
-        }
-
         public void Set(string key, string value)
         {
             lock (this)
@@ -60,15 +52,6 @@ namespace Xamarin.Essentials
                 var removed = Values.Remove(key);
                 Save();
                 return removed;
-            }
-        }
-
-        public void Clear()
-        {
-            lock (this)
-            {
-                Values.Clear();
-                Save();
             }
         }
 
@@ -101,11 +84,7 @@ namespace Xamarin.Essentials
     {
         private static readonly JsonStore _store = new JsonStore("preferences.json");
 
-        public static bool ContainsKey(string key) => _store.Contains(key);
-
         public static void Remove(string key) => _store.Remove(key);
-
-        public static void Clear() => _store.Clear();
 
         public static string Get(string key, string defaultValue) => _store.Get(key) ?? defaultValue;
 
@@ -113,9 +92,6 @@ namespace Xamarin.Essentials
 
         public static int Get(string key, int defaultValue) =>
             int.TryParse(_store.Get(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out var value) ? value : defaultValue;
-
-        public static long Get(string key, long defaultValue) =>
-            long.TryParse(_store.Get(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out var value) ? value : defaultValue;
 
         public static double Get(string key, double defaultValue) =>
             double.TryParse(_store.Get(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : defaultValue;
@@ -129,8 +105,6 @@ namespace Xamarin.Essentials
         public static void Set(string key, bool value) => _store.Set(key, value.ToString());
 
         public static void Set(string key, int value) => _store.Set(key, value.ToString(CultureInfo.InvariantCulture));
-
-        public static void Set(string key, long value) => _store.Set(key, value.ToString(CultureInfo.InvariantCulture));
 
         public static void Set(string key, double value) => _store.Set(key, value.ToString("R", CultureInfo.InvariantCulture));
 
@@ -151,14 +125,10 @@ namespace Xamarin.Essentials
         }
 
         public static bool Remove(string key) => _store.Remove(key);
-
-        public static void RemoveAll() => _store.Clear();
     }
 
     public static class FileSystem
     {
         public static string CacheDirectory => DeviceHost.Directory("cache");
-
-        public static string AppDataDirectory => DeviceHost.Directory("files");
     }
 }

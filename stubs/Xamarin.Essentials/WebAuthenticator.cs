@@ -1,11 +1,10 @@
 // Stand-in for Xamarin.Essentials WebAuthenticator: instead of a browser it follows the sign-in URL with
 // HttpClient (redirects followed one by one, cookies kept like a browser) until the server sends the app's
-// callback URI, either as a redirect Location or as an auto-posted HTML form; it then returns the parameters.
+// callback URI as a redirect Location; it then returns the parameters.
 using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
@@ -18,8 +17,6 @@ namespace Xamarin.Essentials
         }
 
         public Dictionary<string, string> Properties { get; }
-
-        public string Get(string key) => Properties.TryGetValue(key, out var value) ? value : null;
     }
 
     public static class WebAuthenticator
@@ -60,15 +57,6 @@ namespace Xamarin.Essentials
                             continue;
                         }
 
-                        if (response.IsSuccessStatusCode)
-                        {
-                            var form = ParseForm(await response.Content.ReadAsStringAsync(), callback);
-                            if (form != null)
-                            {
-                                return new WebAuthenticatorResult(form);
-                            }
-                        }
-
                         throw new TaskCanceledException($"Sign-in stopped at {current.GetLeftPart(UriPartial.Path)} ({(int)response.StatusCode}).");
                     }
                 }
@@ -100,33 +88,5 @@ namespace Xamarin.Essentials
         }
 
         private static string Unescape(string value) => Uri.UnescapeDataString(value.Replace('+', ' '));
-
-        /// <summary>Reads an auto-post form aimed at the callback: its hidden inputs are the properties.</summary>
-        private static Dictionary<string, string> ParseForm(string html, string callback)
-        {
-            var form = Regex.Match(html, "<form[^>]*action\\s*=\\s*[\"']([^\"']*)[\"']", RegexOptions.IgnoreCase);
-            if (!form.Success || !WebUtility.HtmlDecode(form.Groups[1].Value).StartsWith(callback, StringComparison.OrdinalIgnoreCase))
-            {
-                return null;
-            }
-
-            var properties = new Dictionary<string, string>();
-            foreach (Match input in Regex.Matches(html, "<input[^>]*>", RegexOptions.IgnoreCase))
-            {
-                var name = Attribute(input.Value, "name");
-                if (name != null)
-                {
-                    properties[name] = Attribute(input.Value, "value") ?? string.Empty;
-                }
-            }
-
-            return properties;
-        }
-
-        private static string Attribute(string tag, string name)
-        {
-            var match = Regex.Match(tag, "\\s" + name + "\\s*=\\s*[\"']([^\"']*)[\"']", RegexOptions.IgnoreCase);
-            return match.Success ? WebUtility.HtmlDecode(match.Groups[1].Value) : null;
-        }
     }
 }

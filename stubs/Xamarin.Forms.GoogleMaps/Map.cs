@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms.GoogleMaps (not served here): a renderer-less map view that keeps its pins, selected
-// pin and visible region. SendPinClicked/SendMapClicked are where a person's taps come in (the screen host).
+// pin and visible region. SendPinClicked is where a person's tap on a pin comes in (the screen host).
 using System;
 using System.Collections.ObjectModel;
 
@@ -10,7 +10,9 @@ namespace Xamarin.Forms.GoogleMaps
         public static readonly BindableProperty SelectedPinProperty =
             BindableProperty.Create(nameof(SelectedPin), typeof(Pin), typeof(Map), defaultBindingMode: BindingMode.TwoWay);
 
+#pragma warning disable CS0067 // no taps on the map itself come in
         public event EventHandler<MapClickedEventArgs> MapClicked;
+#pragma warning restore CS0067
 
         public event EventHandler<PinClickedEventArgs> PinClicked;
 
@@ -42,9 +44,6 @@ namespace Xamarin.Forms.GoogleMaps
                 SelectedPin = pin;
             }
         }
-
-        public void SendMapClicked(Position position)
-            => MapClicked?.Invoke(this, new MapClickedEventArgs(position));
     }
 
     public class MapClickedEventArgs : EventArgs
@@ -86,17 +85,14 @@ namespace Xamarin.Forms.GoogleMaps
 
     public class BitmapDescriptor
     {
-        internal BitmapDescriptor(Color color)
+        internal BitmapDescriptor()
         {
-            Color = color;
         }
-
-        public Color Color { get; }
     }
 
     public static class BitmapDescriptorFactory
     {
-        public static BitmapDescriptor DefaultMarker(Color color) => new BitmapDescriptor(color);
+        public static BitmapDescriptor DefaultMarker(Color color) => new BitmapDescriptor();
     }
 
     public struct Position
@@ -124,8 +120,6 @@ namespace Xamarin.Forms.GoogleMaps
 
         public double Kilometers => Meters / MetersPerKilometer;
 
-        public static Distance FromMeters(double meters) => new Distance(meters);
-
         public static Distance FromKilometers(double kilometers) => new Distance(kilometers * MetersPerKilometer);
     }
 
@@ -146,8 +140,6 @@ namespace Xamarin.Forms.GoogleMaps
         public Position Center { get; }
         public double LatitudeDegrees { get; }
         public double LongitudeDegrees { get; }
-
-        public Distance Radius => Distance.FromKilometers(LatitudeDegrees / 2 * KilometersPerDegree);
 
         public static MapSpan FromCenterAndRadius(Position center, Distance radius)
         {

@@ -67,7 +67,6 @@ namespace Xamarin.Forms.PancakeView
         public float BlurRadius { get; set; }
         public float Opacity { get; set; }
         public Point Offset { get; set; }
-        public Color Color { get; set; } = Color.Black;
     }
 
     public class Border

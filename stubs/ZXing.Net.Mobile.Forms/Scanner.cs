@@ -34,16 +34,11 @@ namespace ZXing.Net.Mobile.Forms
         public static readonly BindableProperty IsAnalyzingProperty =
             BindableProperty.Create(nameof(IsAnalyzing), typeof(bool), typeof(ZXingScannerView), true, BindingMode.TwoWay);
 
-        public static readonly BindableProperty IsTorchOnProperty =
-            BindableProperty.Create(nameof(IsTorchOn), typeof(bool), typeof(ZXingScannerView), false, BindingMode.TwoWay);
-
         public static readonly BindableProperty OptionsProperty =
             BindableProperty.Create(nameof(Options), typeof(MobileBarcodeScanningOptions), typeof(ZXingScannerView));
 
         public static readonly BindableProperty ScanResultCommandProperty =
             BindableProperty.Create(nameof(ScanResultCommand), typeof(ICommand), typeof(ZXingScannerView));
-
-        public event Action<Result> OnScanResult;
 
         public bool IsScanning
         {
@@ -55,12 +50,6 @@ namespace ZXing.Net.Mobile.Forms
         {
             get => (bool)GetValue(IsAnalyzingProperty);
             set => SetValue(IsAnalyzingProperty, value);
-        }
-
-        public bool IsTorchOn
-        {
-            get => (bool)GetValue(IsTorchOnProperty);
-            set => SetValue(IsTorchOnProperty, value);
         }
 
         public MobileBarcodeScanningOptions Options
@@ -75,11 +64,14 @@ namespace ZXing.Net.Mobile.Forms
             set => SetValue(ScanResultCommandProperty, value);
         }
 
-        public void ToggleTorch() => IsTorchOn = !IsTorchOn;
+        /// <summary>There is no torch.</summary>
+        public void ToggleTorch()
+        {
+        }
 
         /// <summary>
-        /// Decodes the PNG/JPEG file as the camera's frame. When scanning and analyzing and a code is found, raises
-        /// OnScanResult and runs ScanResultCommand. Returns what was found (null: no code), also when not analyzing.
+        /// Decodes the PNG/JPEG file as the camera's frame. When scanning and analyzing and a code is found, runs
+        /// ScanResultCommand. Returns what was found (null: no code), also when not analyzing.
         /// </summary>
         public Result ScanFile(string imagePath)
         {
@@ -99,14 +91,9 @@ namespace ZXing.Net.Mobile.Forms
             };
             var result = reader.Decode(new RGBLuminanceSource(image.Data, image.Width, image.Height, RGBLuminanceSource.BitmapFormat.RGBA32));
 
-            if (result != null && IsScanning && IsAnalyzing)
+            if (result != null && IsScanning && IsAnalyzing && ScanResultCommand?.CanExecute(result) == true)
             {
-                OnScanResult?.Invoke(result);
-
-                if (ScanResultCommand?.CanExecute(result) == true)
-                {
-                    ScanResultCommand.Execute(result);
-                }
+                ScanResultCommand.Execute(result);
             }
 
             return result;
