@@ -29,7 +29,6 @@ namespace Elvaren.Mobile.ViewModels
         private readonly IMedia _media;
 
         private IList<string> _results;
-        private double _frameHeight = -1;
 
         #endregion
 
@@ -38,14 +37,16 @@ namespace Elvaren.Mobile.ViewModels
         public IList<string> Results
         {
             get => _results;
-            set => SetProperty(ref _results, value);
+            set
+            {
+                if (SetProperty(ref _results, value))
+                {
+                    RaisePropertyChanged(nameof(FrameHeight));
+                }
+            }
         }
 
-        public double FrameHeight
-        {
-            get => _frameHeight;
-            set => SetProperty(ref _frameHeight, value);
-        }
+        public double FrameHeight => Results?.Any() == true ? ResultsFrameHeight : -1;
 
         public DelegateCommand ScanOcrCommand => CreateCommand(async () =>
         {
@@ -90,7 +91,6 @@ namespace Elvaren.Mobile.ViewModels
             }
 
             Results = (await TextRecognizer.RecognizeLinesAsync(photo.Path)).Distinct().ToList();
-            FrameHeight = Results.Any() ? ResultsFrameHeight : -1;
 
             if (!Results.Any())
             {

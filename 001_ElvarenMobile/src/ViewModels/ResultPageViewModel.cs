@@ -51,7 +51,7 @@ namespace Elvaren.Mobile.ViewModels
                 return NavigationService.NavigateAsync("../DataObjectDetailsPage", ("DataObject", _dataObject), ("transactionType", _transactionType), ("isReturning", true));
             }
 
-            return NavigationService.NavigateAsync($"/MainMenuPage/NavigationPage/{GlobalSettings.Instance.MainPage}");
+            return NavigateToMainPage();
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
 using Elvaren.Mobile.Services.Settings;
 
 namespace Elvaren.Mobile.Services.Base
@@ -15,15 +14,17 @@ namespace Elvaren.Mobile.Services.Base
     {
         public const string TenantHeader = "X-Tenant";
 
+        private readonly SettingsService _settingsService = new SettingsService();
+
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            var accessToken = await SecureStorage.GetAsync(StorageKeys.AccessToken).ConfigureAwait(false);
+            var accessToken = await _settingsService.GetSecureValueAsync(StorageKeys.AccessToken).ConfigureAwait(false);
             if (!string.IsNullOrEmpty(accessToken))
             {
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             }
 
-            request.Headers.TryAddWithoutValidation(TenantHeader, new SettingsService().GetTenantKey());
+            request.Headers.TryAddWithoutValidation(TenantHeader, _settingsService.GetTenantKey());
 
             return await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
         }

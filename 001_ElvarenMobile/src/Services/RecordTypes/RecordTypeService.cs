@@ -11,8 +11,11 @@ namespace Elvaren.Mobile.Services.RecordTypes
     /// </summary>
     public class RecordTypeService : RequestManager<IElementTypeApi>, IRecordTypeService
     {
+        private readonly IElementTypeApi _api;
+
         public RecordTypeService(IAppServicesFacade appServicesFacade, IApiService<IElementTypeApi> apiService) : base(appServicesFacade, apiService)
         {
+            _api = apiService.GetApi();
         }
 
         public async Task<DataObjectTypeModel> GetByIdAsync(string id)
@@ -23,7 +26,7 @@ namespace Elvaren.Mobile.Services.RecordTypes
                 return data;
             }
 
-            return await ExecuteQueryAsync(GetApi().GetById(id), cacheOptions).ConfigureAwait(false);
+            return await ExecuteQueryAsync(_api.GetById(id), cacheOptions).ConfigureAwait(false);
         }
     }
 }

@@ -87,7 +87,7 @@ namespace Elvaren.Mobile.ViewModels.Base
         /// </summary>
         public DelegateCommand ReturnCommand => CreateCommand(async () =>
         {
-            await RunSafe(NavigationService.NavigateAsync($"/MainMenuPage/NavigationPage/{GlobalSettings.Instance.MainPage}"), LoadingType.PageBusy);
+            await RunSafe(NavigateToMainPage(), LoadingType.PageBusy);
         });
 
         /// <summary>
@@ -141,6 +141,11 @@ namespace Elvaren.Mobile.ViewModels.Base
         }
 
         protected virtual Task RestoreState(INavigationParameters parameters = null) => Task.CompletedTask;
+
+        /// <summary>
+        /// Opens the menu's main page as the new root.
+        /// </summary>
+        protected Task NavigateToMainPage() => NavigationService.NavigateAsync($"/MainMenuPage/NavigationPage/{GlobalSettings.Instance.MainPage}");
 
         #endregion
 

@@ -1,9 +1,0 @@
-namespace Elvaren.Mobile.Interfaces.Behaviors
-{
-    /// <summary>
-    /// Keeps a namespace that files import; nothing else lives here yet.
-    /// </summary>
-    internal static class InterfacesBehaviorsNamespace
-    {
-    }
-}
