@@ -18,6 +18,18 @@ namespace ElvarenMobile.Tests
             Assert.StartsWith("[MainMenuPage]", menu);
             Assert.Contains("Elvaren Demo / Headquarters", menu);
 
+            // Without a connection the sign-out is refused with its message.
+            phone.Run("net off");
+            try
+            {
+                phone.Tap("action: OK");
+                Assert.Contains("snackbar: No internet connection.", phone.Tap("Log out"));
+            }
+            finally
+            {
+                phone.Run("net on");
+            }
+
             Assert.StartsWith("[LoginPage]", phone.Tap("Log out"));
             phone.Restart();
             Assert.StartsWith("[LoginPage]", phone.Screen);

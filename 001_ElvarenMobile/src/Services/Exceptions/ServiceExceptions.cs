@@ -1,9 +1,13 @@
 using System;
+using Elvaren.Mobile.Resources;
 
 namespace Elvaren.Mobile.Services.Exceptions
 {
     public class NotConnectedException : Exception
     {
+        public NotConnectedException() : base(AppResources.NoConnectionMessage)
+        {
+        }
     }
 
     public class LoginException : Exception
@@ -26,5 +30,8 @@ namespace Elvaren.Mobile.Services.Exceptions
 
     public class MalformedDataPropertyValueException : Exception
     {
+        public MalformedDataPropertyValueException() : base(AppResources.ErrorFileNotOpened)
+        {
+        }
     }
 }
