@@ -2,7 +2,8 @@
 // which are not served here. Nothing leaves the machine: tracked events and errors are dropped; the user's
 // crash-report choice and the count of sent reports are kept for the tests. A crash report is pending when the
 // environment variable ELVAREN_PENDING_CRASH is set or Crashes.HasPendingReport is set to true. Like the SDK, a
-// service switched off stays off across restarts (a marker file in the device's data folder, env ELVAREN_DATA).
+// service switched off stays off across restarts, and after Always send later reports go without asking (marker
+// files in the device's data folder, env ELVAREN_DATA).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -133,6 +134,11 @@ namespace Microsoft.AppCenter.Crashes
         public static void NotifyUserConfirmation(UserConfirmation userConfirmation)
         {
             LastUserConfirmation = userConfirmation;
+            if (userConfirmation == UserConfirmation.AlwaysSend)
+            {
+                Directory.CreateDirectory(DataFolder.FromEnvironment());
+                File.WriteAllText(AlwaysSendMarker, string.Empty);
+            }
 
             if (!HasPendingReport)
             {
@@ -154,13 +160,15 @@ namespace Microsoft.AppCenter.Crashes
                 return;
             }
 
-            // Without a callback, or when it says not to wait, the report goes at once.
-            if (ShouldAwaitUserConfirmation?.Invoke() != true)
+            // After Always send, without a callback, or when it says not to wait, the report goes at once.
+            if (File.Exists(AlwaysSendMarker) || ShouldAwaitUserConfirmation?.Invoke() != true)
             {
                 HasPendingReport = false;
                 SendReport();
             }
         }
+
+        private static string AlwaysSendMarker => Path.Combine(DataFolder.FromEnvironment(), "appcenter-Crashes-always-send");
 
         private static void SendReport()
         {
