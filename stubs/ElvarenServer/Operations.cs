@@ -64,7 +64,8 @@ namespace ElvarenServer
 
         /// <summary>
         /// Reports an operation from the multipart part "apiRequest": {"Data": OperationModel, "Files": […]}. A Start
-        /// event starts a transaction on the element; any other advances the given transaction, else the element's
+        /// event starts a transaction on the element (not a second started one where the type does not support
+        /// simultaneous ones); any other advances the given transaction while it is started, else the element's
         /// started one of the type. Complete and Cancel end it.
         /// </summary>
         private async Task<IResult> Submit(HttpContext c)
@@ -96,6 +97,11 @@ namespace ElvarenServer
                     {
                         return Error(400, "Unknown element.");
                     }
+                    if (!Store.IsTrue(type.Model["supportsSimultaneousTransactions"])
+                        && _store.Data.Transactions.Any(t => t.Tenant == caller.Tenant && t.TransactionTypeId == type.Id && t.ElementId == Text("ElementId") && t.Status == "Started"))
+                    {
+                        return Error(400, "The object already has a started transaction of this kind.");
+                    }
                     transaction = new Transaction
                     {
                         Id = "tr-" + Guid.NewGuid().ToString("N")[..8], Tenant = caller.Tenant, TransactionTypeId = type.Id,
@@ -103,7 +109,7 @@ namespace ElvarenServer
                     };
                     _store.Data.Transactions.Add(transaction);
                 }
-                else if (transaction == null)
+                else if (transaction == null || transaction.Status != "Started")
                 {
                     return Error(400, "There is no started transaction to report this on.");
                 }

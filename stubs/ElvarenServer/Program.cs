@@ -282,7 +282,7 @@ namespace ElvarenServer
                 }
                 if (!string.IsNullOrEmpty(code) && _store.Data.Elements.Any(e => e.Tenant == caller.Tenant && e.Id != element.Id && string.Equals(e.Code, code, StringComparison.OrdinalIgnoreCase)))
                 {
-                    return Error(409, $"The code '{code}' is already in use.");
+                    return Error(400, $"The code '{code}' is already in use.");
                 }
 
                 foreach (var file in files)

@@ -103,6 +103,26 @@ namespace ElvarenMobile.Tests
             Assert.DoesNotContain("Object: Angle grinder", screen);
         }
 
+        [Fact]
+        public void AnEndedLoanOffersNoOperationsAndAnElementOnLoanIsNotLentAgain()
+        {
+            using var phone = Phone.SignedIn();
+            phone.Tap("Lists");
+            phone.Tap("tap: All loans");
+            var screen = phone.Tap("Loan of ladder");
+            Assert.StartsWith("[TransactionDetailsPage]", screen);
+            Assert.DoesNotContain("button: Return", screen);
+            phone.Run("back");
+            phone.Run("back");
+
+            OpenElement(phone, "EL-1002");
+            phone.Tap("button: Tool loan");
+            phone.Tap("tap: Lend");
+            screen = Report(phone, "Borrower", "Bo");
+            Assert.StartsWith("[OperationCreatePage]", screen);
+            Assert.Contains("snackbar: The object already has a started transaction", screen);
+        }
+
         private static string Unique(string text) => $"{text} {Guid.NewGuid().ToString("N")[..6]}";
 
         private static int ActiveCount(string mainScreen) => int.Parse(Regex.Match(mainScreen, @"tap: Ongoing loans\n\s*\d+\. label: (\d+)").Groups[1].Value);
