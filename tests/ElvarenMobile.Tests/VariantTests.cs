@@ -55,15 +55,17 @@ namespace ElvarenMobile.Tests
             Assert.Contains($"device: browser {_server.BaseUrl}/feed/n-2", phone.Tap("Room booking"));
         }
 
-        [Fact]
-        public void CustomerCentresShowTheOneNearestToTheDevice()
+        [Theory]
+        [InlineData("55.7047,13.1910", "55.6059,13.0007", "Malmö", "040-000 00 40")]
+        [InlineData("59.3405,18.0587", "59.3405,18.0587", "Stockholm", "08-000 00 10")]
+        public void CustomerCentresShowTheOneNearestToTheDevice(string position, string centre, string city, string phoneNo)
         {
-            Environment.SetEnvironmentVariable("ELVAREN_POSITION", "55.7047,13.1910");
+            Environment.SetEnvironmentVariable("ELVAREN_POSITION", position);
             using var phone = new Phone("BrameMexMainPage");
             phone.Tap("ToggleMasterDetailDrawer");
             var screen = phone.Tap("Customer centres");
-            Assert.Matches(@"^\[BrameMexCcPage\][\s\S]*map: centre 55.6059,13.0007\n(\s+\d+\. pin: [^\n]+\n){4}\s+\d+\. label: Malmö\n", screen);
-            Assert.Contains("device: dial 040-000 00 40", phone.Tap("040-000 00 40"));
+            Assert.Matches($@"^\[BrameMexCcPage\][\s\S]*map: centre {centre}\n(\s+\d+\. pin: [^\n]+\n){{4}}\s+\d+\. label: {city}\n", screen);
+            Assert.Contains("device: dial " + phoneNo, phone.Tap(phoneNo));
         }
 
         [Fact]
@@ -110,6 +112,16 @@ namespace ElvarenMobile.Tests
             Assert.StartsWith("[BrameMexMainPage]", phone.Tap(choice));
             Assert.Equal(confirmation, Crashes.LastUserConfirmation);
             Assert.Equal(sentBefore + sent, Crashes.SentReports);
+
+            if (confirmation == UserConfirmation.AlwaysSend)
+            {
+                // The next crash's report goes without asking.
+                typeof(Microsoft.AppCenter.AppCenter).GetProperty("Configured").SetValue(null, false);
+                Crashes.HasPendingReport = true;
+                phone.Restart();
+                Assert.DoesNotContain("sheet:", phone.Screen);
+                Assert.Equal(sentBefore + 2, Crashes.SentReports);
+            }
         }
     }
 }

@@ -200,10 +200,7 @@ namespace Elvaren.Mobile.ViewModels.Customer
                 {
                     var distance = Location.CalculateDistance(location, new Location(pin.Position.Latitude, pin.Position.Longitude), DistanceUnits.Kilometers);
 
-                    // A zero minimum marks "nothing picked yet". A pin exactly at the user's spot
-                    // gives distance 0, so the next pin replaces it: with distances 0 and 3 km the
-                    // 3 km pin wins.
-                    if (minDistance == 0)
+                    if (minDistanceLocationPin == null)
                     {
                         minDistance = distance;
                         minDistanceLocationPin = pin;
