@@ -108,7 +108,7 @@ namespace ElvarenMobile.Tests
             Assert.DoesNotContain("This field is required.", phone.TypeBelow("label: Serial number", "SN-X"));
             screen = phone.Tap("button: Submit");
             Assert.StartsWith("[ElementSavePage]", screen);
-            Assert.Contains("snackbar: Error code 409", screen);
+            Assert.Contains("snackbar: The code 'EL-1002' is already in use.", screen);
         }
 
         [Fact]
@@ -116,9 +116,7 @@ namespace ElvarenMobile.Tests
         {
             using var phone = Phone.SignedIn();
             phone.Tap("Room booking");
-            phone.Tap("toolbar: Add");
-            phone.Tap("picker: Choose a category");
-            phone.Tap("choice: Meeting room");
+            Assert.Contains("picker: Choose a category: Meeting room", phone.Tap("toolbar: Add"));
             var screen = phone.Run($"tap {phone.Line("label: Office") + 1}");
             Assert.StartsWith("[ListPopupPage]", screen);
             Assert.Equal(12, screen.Split('\n').Count(l => l.Contains(". item: ")));

@@ -67,7 +67,7 @@ namespace Elvaren.Mobile.ViewModels
 
         public DelegateCommand AddCommand => CreateCommand(async () =>
         {
-            await RunSafe(NavigationService.NavigateAsync("ElementSavePage"), LoadingType.PageBusy);
+            await RunSafe(NavigationService.NavigateAsync("ElementSavePage", ("elementTypeId", Filter.TypeId)), LoadingType.PageBusy);
         });
 
         /// <summary>

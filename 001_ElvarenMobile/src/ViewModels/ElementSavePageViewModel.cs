@@ -98,22 +98,23 @@ namespace Elvaren.Mobile.ViewModels
             base.Initialize(parameters);
 
             parameters.TryGetValue("elementId", out string elementId);
+            parameters.TryGetValue("elementTypeId", out string elementTypeId);
             if (parameters.TryGetValue("code", out string code))
             {
                 Code.Value = code;
             }
 
             Title = elementId == null ? AppResources.Add : AppResources.Object;
-            _ = RunSafe(LoadData(elementId), LoadingType.PageBusy);
+            _ = RunSafe(LoadData(elementId, elementTypeId), LoadingType.PageBusy);
         }
 
         #endregion
 
         #region --- Private helpers ---
 
-        private async Task LoadData(string elementId)
+        private async Task LoadData(string elementId, string elementTypeId)
         {
-            _element = elementId == null ? new ElementModel() : await _elementService.GetByIdAsync(elementId, true);
+            _element = elementId == null ? new ElementModel { ElementTypeId = elementTypeId } : await _elementService.GetByIdAsync(elementId, true);
             Title = _element.Title ?? Title;
             Code.Value = _element.Code ?? Code.Value;
             Privileges = _element.Privileges?.ToList();
