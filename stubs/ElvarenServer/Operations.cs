@@ -88,17 +88,16 @@ namespace ElvarenServer
                 }
 
                 var mode = eventType["mode"]?.ToString();
+                var started = _store.Data.Transactions.LastOrDefault(t => t.Tenant == caller.Tenant && t.TransactionTypeId == type.Id && t.ElementId == Text("ElementId") && t.Status == "Started");
                 var transaction = mode == "Start" ? null
-                    : _store.Data.Transactions.FirstOrDefault(t => t.Tenant == caller.Tenant && t.Id == Text("TransactionId"))
-                    ?? _store.Data.Transactions.LastOrDefault(t => t.Tenant == caller.Tenant && t.TransactionTypeId == type.Id && t.ElementId == Text("ElementId") && t.Status == "Started");
+                    : _store.Data.Transactions.FirstOrDefault(t => t.Tenant == caller.Tenant && t.Id == Text("TransactionId")) ?? started;
                 if (mode == "Start")
                 {
                     if (_store.Element(caller.Tenant, Text("ElementId")) == null)
                     {
                         return Error(400, "Unknown element.");
                     }
-                    if (!Store.IsTrue(type.Model["supportsSimultaneousTransactions"])
-                        && _store.Data.Transactions.Any(t => t.Tenant == caller.Tenant && t.TransactionTypeId == type.Id && t.ElementId == Text("ElementId") && t.Status == "Started"))
+                    if (started != null && !Store.IsTrue(type.Model["supportsSimultaneousTransactions"]))
                     {
                         return Error(400, "The object already has a started transaction of this kind.");
                     }

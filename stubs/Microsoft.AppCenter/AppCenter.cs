@@ -29,12 +29,17 @@ namespace Microsoft.AppCenter
 
     internal static class ServiceState
     {
-        public static bool IsEnabled(string service) => !File.Exists(MarkerOf(service));
+        public static bool IsEnabled(string service) => !IsMarked(service + "-disabled");
 
-        public static void SetEnabled(string service, bool enabled)
+        public static void SetEnabled(string service, bool enabled) => SetMarked(service + "-disabled", !enabled);
+
+        /// <summary>Whether the marker file "appcenter-{name}" is in the data folder.</summary>
+        public static bool IsMarked(string name) => File.Exists(MarkerOf(name));
+
+        public static void SetMarked(string name, bool marked)
         {
-            var marker = MarkerOf(service);
-            if (enabled)
+            var marker = MarkerOf(name);
+            if (!marked)
             {
                 File.Delete(marker);
                 return;
@@ -44,7 +49,7 @@ namespace Microsoft.AppCenter
             File.WriteAllText(marker, string.Empty);
         }
 
-        private static string MarkerOf(string service) => Path.Combine(DataFolder.FromEnvironment(), "appcenter-" + service + "-disabled");
+        private static string MarkerOf(string name) => Path.Combine(DataFolder.FromEnvironment(), "appcenter-" + name);
     }
 
     public static class AppCenterLog
@@ -136,8 +141,7 @@ namespace Microsoft.AppCenter.Crashes
             LastUserConfirmation = userConfirmation;
             if (userConfirmation == UserConfirmation.AlwaysSend)
             {
-                Directory.CreateDirectory(DataFolder.FromEnvironment());
-                File.WriteAllText(AlwaysSendMarker, string.Empty);
+                ServiceState.SetMarked(AlwaysSendMarker, true);
             }
 
             if (!HasPendingReport)
@@ -161,14 +165,14 @@ namespace Microsoft.AppCenter.Crashes
             }
 
             // After Always send, without a callback, or when it says not to wait, the report goes at once.
-            if (File.Exists(AlwaysSendMarker) || ShouldAwaitUserConfirmation?.Invoke() != true)
+            if (ServiceState.IsMarked(AlwaysSendMarker) || ShouldAwaitUserConfirmation?.Invoke() != true)
             {
                 HasPendingReport = false;
                 SendReport();
             }
         }
 
-        private static string AlwaysSendMarker => Path.Combine(DataFolder.FromEnvironment(), "appcenter-Crashes-always-send");
+        private const string AlwaysSendMarker = "Crashes-always-send";
 
         private static void SendReport()
         {
