@@ -1,5 +1,8 @@
 using System;
+using System.Net.Http;
 using System.Text.RegularExpressions;
+using Elvaren.Mobile;
+using Elvaren.Mobile.Services.Base;
 using Xunit;
 
 namespace ElvarenMobile.Tests
@@ -121,6 +124,29 @@ namespace ElvarenMobile.Tests
             screen = Report(phone, "Borrower", "Bo");
             Assert.StartsWith("[OperationCreatePage]", screen);
             Assert.Contains("snackbar: The object already has a started transaction", screen);
+        }
+
+        [Fact]
+        public void AGroupFilledInItsPopupIsReportedWithTheOperationAndTheVanIsNotInspectedTwice()
+        {
+            using var phone = Phone.SignedIn(user: "north");
+            phone.Tap("Enter vehicle code");
+            phone.Type("(Code)", "NW-001");
+            phone.Tap("button: Inspect");
+            phone.TypeBelow("label: Mileage", "48210");
+            phone.Tap("button: Checks");
+            phone.Tap("checkbox");
+            Assert.Contains("Brakes OK: True / Lights OK: False", phone.Tap("button: Submit"));
+            Assert.Matches(@"\[ResultPage\]\n.*label: Started\n.*label: Vehicle inspection", phone.Tap("button: Submit"));
+
+            using var client = new HttpClient(new DelegatedHttpClientHandler());
+            Assert.Contains("\"values\":{\"tp-mileage\":48210,\"tp-brakes\":true,\"tp-lights\":false}",
+                client.GetStringAsync(GlobalSettings.Instance.ServicesEndpoint + "/transactions/list?elementId=el-van").Result);
+
+            phone.Tap("Finish");
+            phone.Tap("button: Inspect");
+            phone.TypeBelow("label: Mileage", "48211");
+            Assert.Contains("snackbar: The object already has a started transaction", phone.Tap("button: Submit"));
         }
 
         private static string Unique(string text) => $"{text} {Guid.NewGuid().ToString("N")[..6]}";
