@@ -87,6 +87,9 @@ namespace ElvarenMobile.Tests
         public void NetworkChangesShowTheirMessageOnTheCurrentPage()
         {
             using var phone = new Phone("Ess2MainPage");
+            // The page is left and comes back first.
+            phone.Tap("About");
+            phone.Run("back");
             try
             {
                 Assert.Contains("snackbar: No internet connection", phone.Run("net off"));

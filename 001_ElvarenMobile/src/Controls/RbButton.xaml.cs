@@ -123,6 +123,7 @@ namespace Elvaren.Mobile.Controls
                 _initialized = true;
                 InitializeComponent();
             }
+            base.OnPropertyChanged(propertyName);
             switch (propertyName)
             {
                 case nameof(Text):

@@ -36,10 +36,11 @@ namespace Elvaren.Mobile.Controls
 
         protected override void OnAppearing()
         {
-            // Android subscribes on every appearance, pairing with the unsubscribe in
-            // OnDisappearing.
-            if (DeviceInfo.Platform == DevicePlatform.Android)
+            // Android and iOS subscribe on every appearance, pairing with the unsubscribe in
+            // OnDisappearing; iOS first drops the constructor's subscription, so it holds one.
+            if (DeviceInfo.Platform == DevicePlatform.Android || DeviceInfo.Platform == DevicePlatform.iOS)
             {
+                _eventAggregator?.GetEvent<MessageEvent>().Unsubscribe(DisplayMessage);
                 _eventAggregator?.GetEvent<MessageEvent>().Subscribe(DisplayMessage);
             }
 

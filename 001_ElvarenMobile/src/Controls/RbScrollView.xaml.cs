@@ -16,17 +16,17 @@ namespace Elvaren.Mobile.Controls
             BindableProperty.Create(nameof(ScrollToItem), typeof(BaseComponent), typeof(RbScrollView), null, BindingMode.OneWay, propertyChanged: OnRequestedIndexChanged);
 
         /// <summary>
-        /// Runs on every change of ScrollToItem, including a change to null; with OneWay binding
-        /// the view never writes the value back.
+        /// Runs on every change of ScrollToItem; a change to null scrolls nowhere. With OneWay
+        /// binding the view never writes the value back.
         /// </summary>
         private static async void OnRequestedIndexChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            if (!(bindable is RbScrollView scrollView))
+            if (!(bindable is RbScrollView scrollView) || !(newValue is BaseComponent item))
             {
                 return;
             }
 
-            await scrollView.ScrollToAsync(scrollView, ScrollToPosition.MakeVisible, true);
+            await scrollView.ScrollToAsync(item, ScrollToPosition.MakeVisible, true);
         }
 
         public RbScrollView()

@@ -10,8 +10,9 @@ namespace Elvaren.Mobile.Converters
     public class ButtonStyleConverter : IValueConverter
     {
         /// <summary>
-        /// The kind of result depends on the input. Button style for a model or list, colour for an
-        /// operation mode; the fallback is always the primary button style.
+        /// The kind of result depends on the input. Button style for a model or list (a cancel or
+        /// complete one in the error or success colour), colour for an operation mode; the
+        /// fallback is always the primary button style.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -20,8 +21,8 @@ namespace Elvaren.Mobile.Converters
                 return eventTypeModel.Mode switch
                 {
                     OperationMode.Update => AppResourceHelper.SecondaryButtonStyle,
-                    OperationMode.Cancel => AppResourceHelper.ErrorColor,
-                    OperationMode.Complete => AppResourceHelper.SuccessColor,
+                    OperationMode.Cancel => new Style(typeof(Button)) { BasedOn = AppResourceHelper.PrimaryButtonStyle, Setters = { new Setter { Property = VisualElement.BackgroundColorProperty, Value = AppResourceHelper.ErrorColor } } },
+                    OperationMode.Complete => new Style(typeof(Button)) { BasedOn = AppResourceHelper.PrimaryButtonStyle, Setters = { new Setter { Property = VisualElement.BackgroundColorProperty, Value = AppResourceHelper.SuccessColor } } },
                     _ => AppResourceHelper.PrimaryButtonStyle,
                 };
             }

@@ -21,7 +21,7 @@ namespace Elvaren.Mobile.Converters
         }
 
         /// <summary>
-        /// The value is passed back without inverting it.
+        /// The value is inverted on its way back too.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -30,7 +30,7 @@ namespace Elvaren.Mobile.Converters
                 throw new ArgumentException($"Value must be of type bool: {value}");
             }
 
-            return boolValue;
+            return !boolValue;
         }
     }
 }

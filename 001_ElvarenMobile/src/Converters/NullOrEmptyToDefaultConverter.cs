@@ -7,14 +7,14 @@ namespace Elvaren.Mobile.Converters
     public class NullOrEmptyToDefaultConverter : IValueConverter
     {
         /// <summary>
-        /// Non-strings give null. Null, empty or whitespace text is replaced by the parameter's
-        /// text, or null when there is no parameter.
+        /// Non-strings other than null give null. Null, empty or whitespace text is replaced by the
+        /// parameter's text, or null when there is no parameter.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (!(value is string str))
             {
-                return null;
+                return value == null ? parameter?.ToString() : null;
             }
 
             if (!string.IsNullOrWhiteSpace(str))

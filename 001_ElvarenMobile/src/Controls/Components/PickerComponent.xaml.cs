@@ -133,6 +133,7 @@ namespace Elvaren.Mobile.Controls.Components
                 _initialized = true;
                 InitializeComponent();
             }
+            base.OnPropertyChanged(propertyName);
             switch (propertyName)
             {
                 case nameof(HasErrors):
@@ -173,18 +174,20 @@ namespace Elvaren.Mobile.Controls.Components
                     break;
                 case nameof(ItemsSource):
                     // Color options use the popup-list entry when HaveMoreThan(10) holds; every
-                    // other source uses the dropdown. Visibility is only switched on here, never
-                    // off.
+                    // other source uses the dropdown, and the other editor is hidden. A null
+                    // source leaves both as they are.
                     if (ItemsSource != null)
                     {
                         if (ItemsSource.HaveMoreThan(10)
                             && ItemsSource is IEnumerable<ColorSelectOptionModel>)
                         {
                             listEditorControl.IsVisible = true;
+                            editorControl.IsVisible = false;
                         }
                         else
                         {
                             editorControl.IsVisible = true;
+                            listEditorControl.IsVisible = false;
                         }
                     }
                     // The picker gets the source in both modes because its selection is bound to
@@ -236,7 +239,7 @@ namespace Elvaren.Mobile.Controls.Components
 
         private void OnEditorUnfocused(object sender, FocusEventArgs e)
         {
-            editorFrame.BorderColor = Color.LightGray;
+            editorFrame.BorderColor = HasErrors ? AppResourceHelper.ErrorColor : Color.LightGray;
         }
 
 

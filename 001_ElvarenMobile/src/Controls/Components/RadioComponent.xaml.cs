@@ -59,6 +59,7 @@ namespace Elvaren.Mobile.Controls.Components
                 _initialized = true;
                 InitializeComponent();
             }
+            base.OnPropertyChanged(propertyName);
 
             var radioButtons = GetRadioButtons() ?? Enumerable.Empty<RadioButton>();
 
@@ -115,7 +116,9 @@ namespace Elvaren.Mobile.Controls.Components
                     Content = item.Name,
                     Value = item,
                     GroupName = GroupName,
-                    TextColor = GetColor(item)
+                    TextColor = GetColor(item),
+                    // A selection set before the items is shown on its rebuilt button.
+                    IsChecked = IsSelectedItem(item)
                 };
                 // Only the newly checked button raises the event, so moving the selection from one
                 // button to another raises it once, not twice.
@@ -139,9 +142,13 @@ namespace Elvaren.Mobile.Controls.Components
             {
                 if (IsSelectedItem(radioButton.Value))
                 {
+                    // Checking a button raises the event through CheckedChanged; one already
+                    // checked raises it here.
+                    var wasChecked = radioButton.IsChecked;
                     radioButton.IsChecked = true;
 
-                    SelectedItemChanged?.Invoke(radioButton, new EventArgs());
+                    if (wasChecked)
+                        SelectedItemChanged?.Invoke(radioButton, new EventArgs());
                 }
                 else
                 {

@@ -40,6 +40,7 @@ namespace Elvaren.Mobile.Controls.Components
                 this._initialized = true;
                 this.InitializeComponent();
             }
+            base.OnPropertyChanged(propertyName);
 
             switch (propertyName)
             {

@@ -39,9 +39,10 @@ namespace Elvaren.Mobile.Services.Tenant
                 includeConfig = "global,client";
             }
 
-            // The key includes the tenant key, so switching tenants never reads another tenant's
-            // entry. Entries last one day.
-            var options = new CacheOptions($"{nameof(GetTenantAsync)}_{tenantKey}", TimeSpan.FromDays(1));
+            // The key includes the tenant key and the configuration asked for, so switching tenants
+            // never reads another tenant's entry and a tenant without resources never stands in
+            // for one with them. Entries last one day.
+            var options = new CacheOptions($"{nameof(GetTenantAsync)}_{tenantKey}_{includeConfig}", TimeSpan.FromDays(1));
 
             TenantModel tenant = null;
 

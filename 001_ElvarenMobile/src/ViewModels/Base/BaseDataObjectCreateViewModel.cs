@@ -203,9 +203,8 @@ namespace Elvaren.Mobile.ViewModels.Base
                 AppResources.MediaTakePhoto, 
                 AppResources.MediaPickPhoto);
 
-            // choice can be null if the sheet is dismissed without a button, and this call would
-            // then throw.
-            if (choice.Equals(AppResources.Cancel))
+            // choice is null if the sheet is dismissed without a button.
+            if (choice == null || choice.Equals(AppResources.Cancel))
             {
                 return;
             }

@@ -21,14 +21,14 @@ namespace Elvaren.Mobile.Views.Customer
         {
             InitializeComponent();
             _eventAggregator = eventAggregator;
-            _eventAggregator?.GetEvent<MessageEvent>().Subscribe(DisplayMessage);
             _toggleDrawerEvent = eventAggregator?.GetEvent<ToggleDrawerEvent>();
         }
 
         protected override void OnAppearing()
         {
-            // Subscribed on each appearance, with the token kept so OnDisappearing removes exactly
-            // this handler; otherwise every return to the page would add another one.
+            // Both are subscribed on each appearance, as OnDisappearing removes them; the drawer's
+            // token is kept so that exactly this handler is removed.
+            _eventAggregator?.GetEvent<MessageEvent>().Subscribe(DisplayMessage);
             _toggleDrawerToken = _toggleDrawerEvent?.Subscribe(async toggle => await ToggleDrawer(toggle));
             base.OnAppearing();
         }

@@ -15,8 +15,9 @@ namespace Elvaren.Mobile.Views.Templates.DataObject
 			base.OnBindingContextChanged();
 			var imageCount = 0;
 
-			// Counting stops at two, since looping only depends on having more than one picture.
-			foreach (var _ in carouselView.ItemsSource)
+			// Counting stops at two, since looping only depends on having more than one picture; no
+			// source counts as none.
+			foreach (var _ in carouselView.ItemsSource ?? new object[0])
 			{
 				imageCount += 1;
 
