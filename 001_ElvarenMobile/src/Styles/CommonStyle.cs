@@ -8,8 +8,8 @@ namespace Elvaren.Mobile.Styles
     {
         public CommonStyle()
         {
-            // Loads the styles from CommonStyle.xaml; without this call the dictionary stays
-            // empty.
+            // Adds the colours, styles and overlay template (CommonStyle.InitializeComponent.cs);
+            // without this call the dictionary stays empty.
             this.InitializeComponent();
         }
     }

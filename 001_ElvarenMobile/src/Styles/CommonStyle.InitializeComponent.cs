@@ -136,7 +136,7 @@ namespace Elvaren.Mobile.Styles
 			CommonStyle.OverlayTemplateLoader overlayLoader = new CommonStyle.OverlayTemplateLoader();
 			overlayLoader.parentValues = new object[] { overlayTemplate, this };
 			overlayLoader.root = this;
-			((Xamarin.Forms.Internals.IDataTemplate)overlayTemplate).LoadTemplate = new System.Func<object>(overlayLoader.LoadDataTemplate);
+			((Xamarin.Forms.Internals.IDataTemplate)overlayTemplate).LoadTemplate = overlayLoader.LoadDataTemplate;
 			this.Add("OverlayTemplate", overlayTemplate);
 		}
 		

@@ -14,17 +14,17 @@ namespace Elvaren.Mobile.Styles {
             internal object LoadDataTemplate() {
                 var layout = new AbsoluteLayout();
 
-                var gradientStop = new GradientStop { Offset = 0.1f };
-                gradientStop.SetDynamicResource(GradientStop.ColorProperty, "PrimaryColor");
+                var topStop = new GradientStop { Offset = 0.1f };
+                topStop.SetDynamicResource(GradientStop.ColorProperty, "PrimaryColor");
 
-                var gradientStop1 = new GradientStop { Offset = 1f };
+                var bottomStop = new GradientStop { Offset = 1f };
                 // Light theme uses a named colour, dark theme a resource; the resource is looked
                 // up once, so changing it later does not update the stop.
-                gradientStop1.SetOnAppTheme<object>(GradientStop.ColorProperty, "WhiteSmoke", FindResource("DarkModeSurfaceColor"));
+                bottomStop.SetOnAppTheme<object>(GradientStop.ColorProperty, "WhiteSmoke", FindResource("DarkModeSurfaceColor"));
 
                 var linearGradientBrush = new LinearGradientBrush { EndPoint = new Point(0, 1) };
-                linearGradientBrush.GradientStops.Add(gradientStop);
-                linearGradientBrush.GradientStops.Add(gradientStop1);
+                linearGradientBrush.GradientStops.Add(topStop);
+                linearGradientBrush.GradientStops.Add(bottomStop);
 
                 var backgroundView = new ContentView { Background = linearGradientBrush };
                 AbsoluteLayout.SetLayoutBounds(backgroundView, new Rectangle(0, 0, 1, 1));
@@ -46,10 +46,10 @@ namespace Elvaren.Mobile.Styles {
 
                 // Cover shows when either flag is true; it is added last so it sits above the
                 // content and takes touches while shown.
-                var multiBinding = new MultiBinding { Converter = (IMultiValueConverter)FindResource("AnyTrueConverter") };
-                multiBinding.Bindings.Add(new Binding("IsNavigating"));
-                multiBinding.Bindings.Add(new Binding("IsBusy"));
-                busyView.SetBinding(VisualElement.IsVisibleProperty, multiBinding);
+                var coverVisibleBinding = new MultiBinding { Converter = (IMultiValueConverter)FindResource("AnyTrueConverter") };
+                coverVisibleBinding.Bindings.Add(new Binding("IsNavigating"));
+                coverVisibleBinding.Bindings.Add(new Binding("IsBusy"));
+                busyView.SetBinding(VisualElement.IsVisibleProperty, coverVisibleBinding);
 
                 var activityIndicator = new ActivityIndicator();
                 // Set separately from the cover, so the spinner's context does not depend on
@@ -59,10 +59,10 @@ namespace Elvaren.Mobile.Styles {
 
                 // A second MultiBinding is built because one binding instance cannot be attached
                 // to two targets; this spinner runs only while the cover is visible.
-                var multiBinding1 = new MultiBinding { Converter = (IMultiValueConverter)FindResource("AnyTrueConverter") };
-                multiBinding1.Bindings.Add(new Binding("IsNavigating"));
-                multiBinding1.Bindings.Add(new Binding("IsBusy"));
-                activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, multiBinding1);
+                var spinnerRunningBinding = new MultiBinding { Converter = (IMultiValueConverter)FindResource("AnyTrueConverter") };
+                spinnerRunningBinding.Bindings.Add(new Binding("IsNavigating"));
+                spinnerRunningBinding.Bindings.Add(new Binding("IsBusy"));
+                activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, spinnerRunningBinding);
 
                 busyView.Content = activityIndicator;
                 layout.Children.Add(busyView);
