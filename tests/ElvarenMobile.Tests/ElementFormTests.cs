@@ -185,7 +185,7 @@ namespace ElvarenMobile.Tests
 
             public Task<ElementTypeModel> GetByIdAsync(string id) => throw new NotSupportedException();
 
-            public Task<ElementModel> GetByIdAsync(string id, bool isCanWork = false) => throw new NotSupportedException();
+            public Task<ElementModel> GetByIdAsync(string id, bool full = false) => throw new NotSupportedException();
 
             public Task<ElementModel> GetByCodeAsync(string code) => throw new NotSupportedException();
 

@@ -11,13 +11,13 @@ namespace Elvaren.Mobile.Controls {
 		/// every call.
 		/// </summary>
 		protected override DataTemplate OnSelectTemplate(object item, BindableObject container) {
-			if (!(item is Filter content))
+			if (!(item is Filter filter))
 				return null;
 
 			// DataPropertyType takes precedence: when it is set, DisplayPropertyType is never
 			// consulted, because every branch of this switch returns.
-			if (content.DataPropertyType != null) {
-				switch (content.DataPropertyType.FieldType) {
+			if (filter.DataPropertyType != null) {
+				switch (filter.DataPropertyType.FieldType) {
 					case UiPresentation.Checkbox:
 					case UiPresentation.Switch:
 					case UiPresentation.Image:
@@ -57,8 +57,8 @@ namespace Elvaren.Mobile.Controls {
 				}
 			}
 
-			if (content.DisplayPropertyType != null) {
-				switch (content.DisplayPropertyType.FieldType) {
+			if (filter.DisplayPropertyType != null) {
+				switch (filter.DisplayPropertyType.FieldType) {
 					case DisplayFieldType.Number:
 						return new DataTemplate(typeof(NumericRangeFilterDataTemplate));
 					case DisplayFieldType.Toggle:
@@ -73,7 +73,7 @@ namespace Elvaren.Mobile.Controls {
 					default:
 						// Text-like display fields use a choice list only when the filter has
 						// options; HasAny decides, so no options means a text editor.
-						return content.Options.HasAny()
+						return filter.Options.HasAny()
 							? new DataTemplate(typeof(PickerEditorDataTemplate))
 							: new DataTemplate(typeof(TextEditorDataTemplate));
 				}

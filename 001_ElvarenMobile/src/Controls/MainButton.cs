@@ -95,13 +95,13 @@ namespace Elvaren.Mobile.Controls
         public MainListsButton(
             TenantModel tenant,
             IEnumerable<TransactionTypeModel> transactionTypes,
-            bool includeOjectList,
+            bool includeObjectList,
             MainButtonLayoutType layoutType = MainButtonLayoutType.Grid) : base(layoutType)
         {
             // The tenant's ListName wins. Otherwise the name is the Lists resource.
             Name = tenant?.ResourceConfiguration?.ClientResources?.ListName ?? Resources.AppResources.Lists;
             Icon = "\uf279"; // FaList
-            DrawerActionCollection = new ListDrawerCollection(transactionTypes, includeOjectList);
+            DrawerActionCollection = new ListDrawerCollection(transactionTypes, includeObjectList);
         }
     }
 }

@@ -59,13 +59,13 @@ namespace Elvaren.Mobile.Controls
             ((RbRadioButton)bindable).radioButton.GroupName = (string)newValue;
         private static void OnTextChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var radioButton = (RbRadioButton)bindable;
-            radioButton.radioButton.Content = (string)newValue;
+            var control = (RbRadioButton)bindable;
+            control.radioButton.Content = (string)newValue;
             // On Android the caption also goes in the separate label, which the XAML shows only
             // there.
             if (Device.RuntimePlatform == Device.Android)
             {
-                radioButton.label.Text = (string)newValue;
+                control.label.Text = (string)newValue;
             }
         }
     }

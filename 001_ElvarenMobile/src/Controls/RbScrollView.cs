@@ -13,13 +13,13 @@ namespace Elvaren.Mobile.Controls
         }
 
         public static readonly BindableProperty ScrollToItemProperty =
-            BindableProperty.Create(nameof(ScrollToItem), typeof(BaseComponent), typeof(RbScrollView), null, BindingMode.OneWay, propertyChanged: OnRequestedIndexChanged);
+            BindableProperty.Create(nameof(ScrollToItem), typeof(BaseComponent), typeof(RbScrollView), null, BindingMode.OneWay, propertyChanged: OnScrollToItemChanged);
 
         /// <summary>
         /// Runs on every change of ScrollToItem; a change to null scrolls nowhere. With OneWay
         /// binding the view never writes the value back.
         /// </summary>
-        private static async void OnRequestedIndexChanged(BindableObject bindable, object oldValue, object newValue)
+        private static async void OnScrollToItemChanged(BindableObject bindable, object oldValue, object newValue)
         {
             if (!(bindable is RbScrollView scrollView) || !(newValue is BaseComponent item))
             {

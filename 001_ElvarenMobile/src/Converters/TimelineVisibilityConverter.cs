@@ -10,12 +10,12 @@ namespace Elvaren.Mobile.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Every mode except Start shows the timeline. Non-mode input hides it.
-            if (!(value is OperationMode eventType))
+            if (!(value is OperationMode operationMode))
             {
                 return false;
             }
 
-            return eventType != OperationMode.Start;
+            return operationMode != OperationMode.Start;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -88,7 +88,7 @@ namespace Elvaren.Mobile.ViewModels
             // The element and transaction are fetched concurrently through tuple awaiting; both
             // need _elementId, so a null id reaches both services.
             var (element, transaction) = await (
-                  _elementService.GetByIdAsync(_elementId, isCanWork: false),
+                  _elementService.GetByIdAsync(_elementId, full: false),
                   _transactionService.GetByIdAsync(_transactionId, _elementId, loadRelatedData: true)
                 );
 

@@ -50,9 +50,9 @@ namespace Elvaren.Mobile.Controls.Components
                 .Where(v => v != null)
                 .Select(v => v.ToString().Trim())
                 .ToList();
-            foreach (var checkBox in _checkBoxes)
+            foreach (var pair in _checkBoxes)
             {
-                checkBox.Value.IsChecked = chosen.Contains(checkBox.Key.Value?.ToString());
+                pair.Value.IsChecked = chosen.Contains(pair.Key.Value?.ToString());
             }
         }
     }

@@ -74,11 +74,11 @@ namespace Elvaren.Mobile.Controls.Filters
         {
             var filter = (DateRangeFilter)bindable;
             // A null title keeps whatever text the label already shows.
-            if (!(newValue is string str))
+            if (!(newValue is string title))
             {
                 return;
             }
-            filter.label.Text = str;
+            filter.label.Text = title;
         }
 
     }

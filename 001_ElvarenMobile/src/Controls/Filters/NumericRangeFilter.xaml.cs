@@ -55,14 +55,14 @@ namespace Elvaren.Mobile.Controls.Filters
 
 		private static void OnRangeChanged(BindableObject bindable, object oldValue, object newValue)
 		{
-			var bindableObj = (NumericRangeFilter)bindable;
+			var filter = (NumericRangeFilter)bindable;
 			// A null Range leaves both fields showing their current text.
 			if (!(newValue is OpenRange range))
 			{
 				return;
 			}
-			bindableObj.minNum.Text = range.Min?.ToString();
-			bindableObj.maxNum.Text = range.Max?.ToString();
+			filter.minNum.Text = range.Min?.ToString();
+			filter.maxNum.Text = range.Max?.ToString();
 		}
 	}
 }

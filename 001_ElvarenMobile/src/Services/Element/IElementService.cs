@@ -6,7 +6,7 @@ namespace Elvaren.Mobile.Services.Element
 {
     public interface IElementService
     {
-        Task<ElementModel> GetByIdAsync(string id, bool isCanWork = false);
+        Task<ElementModel> GetByIdAsync(string id, bool full = false);
         Task<ElementModel> GetByCodeAsync(string code);
         Task<IEnumerable<ElementModel>> GetPagedListAsync(int skip = 0, int limit = 20);
         Task<IEnumerable<ElementModel>> GetFilteredElementsAsync(TypeFilterParameters parameters);

@@ -45,7 +45,7 @@ namespace Elvaren.Mobile.ViewModels.Base
         protected readonly IElementService _elementService;
         protected readonly IRecordService _recordService;
         protected readonly IOperationService _operationService;
-        protected readonly IPageDialogService bam;
+        protected readonly IPageDialogService _pageDialogService;
 
         private readonly Lazy<IMedia> _mediaPickerPlugin;
 
@@ -109,7 +109,7 @@ namespace Elvaren.Mobile.ViewModels.Base
             _elementService = elementService;
             _recordService = recordService;
             _mediaPickerPlugin = mediaPickerPlugin;
-            bam = pageDialogService;
+            _pageDialogService = pageDialogService;
 
             Errors = new List<string>();
         }
@@ -155,7 +155,7 @@ namespace Elvaren.Mobile.ViewModels.Base
 
         private async Task ExecuteClearCommand()
         {
-            var confirm = await bam.DisplayAlertAsync(
+            var confirm = await _pageDialogService.DisplayAlertAsync(
                 AppResources.Warning,
                 AppResources.ClearFieldsMessage,
                 AppResources.Clear,
@@ -197,7 +197,7 @@ namespace Elvaren.Mobile.ViewModels.Base
 
         private async Task ExecuteImagePickerCommand(FileComponent component)
         {
-            var choice = await bam.DisplayActionSheetAsync(component.DataProperty?.DataPropertyType?.Name ?? AppResources.Image, 
+            var choice = await _pageDialogService.DisplayActionSheetAsync(component.DataProperty?.DataPropertyType?.Name ?? AppResources.Image, 
                 AppResources.Cancel, 
                 null, 
                 AppResources.MediaTakePhoto, 
@@ -261,7 +261,7 @@ namespace Elvaren.Mobile.ViewModels.Base
 
         private async Task DisplayMediaNotSupportedDialog()
         {
-            await bam.DisplayAlertAsync(AppResources.Information, AppResources.ErrorMediaNotSupported, AppResources.Ok);
+            await _pageDialogService.DisplayAlertAsync(AppResources.Information, AppResources.ErrorMediaNotSupported, AppResources.Ok);
         }
 
         private PhotoSize GetPhotoSize(IEnumerable<string> tags)

@@ -14,8 +14,6 @@ using System.IO;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using static Elvaren.Mobile.Common.Constants;
-using IOFile = System.IO.File;
-using _IPageDialogService = Prism.Services.IPageDialogService;
 
 namespace Elvaren.Mobile.ViewModels.Base
 {
@@ -30,7 +28,7 @@ namespace Elvaren.Mobile.ViewModels.Base
         private DataObjectBaseModel _dataObject;
 
         private readonly Lazy<DownloadHelper> _downloadHelper;
-        private readonly _IPageDialogService _pageDialogService;
+        private readonly IPageDialogService _pageDialogService;
 
         #endregion
 
@@ -60,7 +58,7 @@ namespace Elvaren.Mobile.ViewModels.Base
 
         #region --- Constructor ---
 
-        public BaseDataObjectViewModel(IAppServicesFacade appServicesFacade, _IPageDialogService pageDialogService) : base(appServicesFacade, pageDialogService)
+        public BaseDataObjectViewModel(IAppServicesFacade appServicesFacade, IPageDialogService pageDialogService) : base(appServicesFacade, pageDialogService)
         {
             _downloadHelper = new Lazy<DownloadHelper>();
             _pageDialogService = pageDialogService;
@@ -106,7 +104,7 @@ namespace Elvaren.Mobile.ViewModels.Base
                 // GetFileName strips any path from the server name so the file stays in the cache
                 // folder; a missing name gives the folder path itself.
                 var targetPath = Path.Combine(FileSystem.CacheDirectory, Path.GetFileName(fileData.FileName ?? string.Empty));
-                IOFile.WriteAllBytes(targetPath, fileData.Data);
+                File.WriteAllBytes(targetPath, fileData.Data);
 
                 if (DeviceInfo.Platform == DevicePlatform.iOS)
                 {

@@ -32,8 +32,8 @@ namespace Elvaren.Mobile.Views.Templates.DataObject
 		/// </summary>
 		static void OnExpandedChanged(BindableObject bindable, object oldValue, object newValue)
 		{
-			DataObjectTemplate _this = (DataObjectTemplate)bindable;
-			_this.expander.IsExpanded = (bool)newValue;
+			DataObjectTemplate template = (DataObjectTemplate)bindable;
+			template.expander.IsExpanded = (bool)newValue;
 		}
 
 		/// <summary>
