@@ -179,7 +179,7 @@ namespace Elvaren.Mobile
             }
             else
             {
-                result = await NavigationService.NavigateAsync($"{nameof(Views.LoginPage)}");
+                result = await NavigationService.NavigateAsync(nameof(Views.LoginPage));
             }
 
             // Only failed navigations are sent to App Center.

@@ -35,10 +35,7 @@ namespace Elvaren.Mobile.Controls
             if (button == null)
                 return;
 
-            var color = ((Color)newValue);
-            color.ToHex();
-
-            button.label.TextColor = color;
+            button.label.TextColor = (Color)newValue;
         }
         public Color TextColor
         {

@@ -135,10 +135,10 @@ namespace Elvaren.Mobile.ViewModels
 
                 // The shortcut check runs only if the load task ran to completion. It is skipped
                 // if that task faulted or was cancelled, and is awaited before navigation ends.
-                await RunSafe(LoadTransactionTypes(), loadingType: LoadingType.PageBusy).ContinueWith(new Func<Task, Task>(async (task) =>
+                await RunSafe(LoadTransactionTypes(), loadingType: LoadingType.PageBusy).ContinueWith(async (task) =>
                 {
                     await RunSafe(CheckAndUseShortcuts(), loadingType: LoadingType.ContentLoading);
-                }), TaskContinuationOptions.OnlyOnRanToCompletion).Unwrap();
+                }, TaskContinuationOptions.OnlyOnRanToCompletion).Unwrap();
             }
 
             IsNavigating = false;

@@ -107,9 +107,7 @@ namespace Elvaren.Mobile.ViewModels
                 return;
             }
 
-            // The cast to object makes the parameter tuple carry the operation as a plain object
-            // value.
-            await NavigationService.NavigateAsync("DataObjectDetailsPage", ("DataObject", (object)operation));
+            await NavigationService.NavigateAsync("DataObjectDetailsPage", ("DataObject", operation));
         }
         #endregion
     }

@@ -38,7 +38,7 @@ namespace Elvaren.Mobile.Views
             loadingContainerStyle.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = new Binding("IsContentLoading") });
             resources.Add("LoadingContainerStyle", loadingContainerStyle);
 
-            SetValue(Prism.Mvvm.ViewModelLocator.AutowireViewModelProperty, (bool?)true);
+            SetValue(Prism.Mvvm.ViewModelLocator.AutowireViewModelProperty, true);
 
             var rootGrid = new TransparentGrid();
             rootGrid.Style = (Style)FindStaticResource("IdiomStyle");

@@ -52,7 +52,7 @@ namespace Elvaren.Mobile.Controls.Components
             nameof(IsClearButtonEnabled),
             typeof(bool),
             typeof(PickerComponent),
-            default(bool?) ?? true,
+            true,
             BindingMode.OneWay);
 
         public bool IsClearButtonEnabled

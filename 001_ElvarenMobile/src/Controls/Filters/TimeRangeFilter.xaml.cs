@@ -15,7 +15,7 @@ namespace Elvaren.Mobile.Controls.Filters
             typeof(TimeRangeFilter),
             null,
             BindingMode.TwoWay,
-            propertyChanged: (view, oldValue, newValue) => OnRangeChanged(view, oldValue, newValue));
+            propertyChanged: OnRangeChanged);
 
         public OpenRange Range
         {
@@ -38,13 +38,13 @@ namespace Elvaren.Mobile.Controls.Filters
             if (Range == null) Range = new OpenRange();
             // Changing a member of the existing range does not re-run OnRangeChanged. Only
             // replacing Range does.
-            Range.Min = e.NewTime ?? null;
+            Range.Min = e.NewTime;
         }
 
         private void OnMaxTimeSelected(object sender, NullableTimeChangedEventArgs e)
         {
             if (Range == null) Range = new OpenRange();
-            Range.Max = e.NewTime ?? null;
+            Range.Max = e.NewTime;
         }
 
         private static void OnRangeChanged(BindableObject bindable, object oldValue, object newValue)
@@ -52,12 +52,10 @@ namespace Elvaren.Mobile.Controls.Filters
             var view = (TimeRangeFilter)bindable;
 
             // A null range returns early, so the pickers keep the times they last showed.
-            if (!(newValue is OpenRange))
+            if (!(newValue is OpenRange range))
             {
                 return;
             }
-
-            var range = (OpenRange)newValue;
 
             // Only string values that parse as a TimeSpan are shown. Any other value leaves the
             // picker as it was.

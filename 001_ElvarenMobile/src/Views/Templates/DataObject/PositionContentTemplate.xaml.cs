@@ -31,7 +31,7 @@ namespace Elvaren.Mobile.Views.Templates.DataObject
 
             try
             {
-                var location = item.NativeValue?.ToString().ConvertToLocation(); ;
+                var location = item.NativeValue?.ToString().ConvertToLocation();
                 // Null or unparseable values open no map.
                 if (location == null)
                     return;
