@@ -284,7 +284,7 @@ namespace Elvaren.Mobile.Views
                     Size = 18
                 };
                 icon.SetBinding(FontImageSource.GlyphProperty, new Binding("Mode", converter: FindResource("TransactionModeIconConverter") as IValueConverter));
-                // White in dark theme; in light theme PrimaryColor, or Color.Default if that
+                // White in light theme; in dark theme PrimaryColor, or Color.Default if that
                 // resource is missing or not a Color.
                 icon.SetAppThemeColor(FontImageSource.ColorProperty, Color.White, FindResource("PrimaryColor") is Color primary ? primary : Color.Default);
 

@@ -45,7 +45,7 @@ namespace Elvaren.Mobile.Controls.Components
         }
 
         /// <summary>
-        /// The default comes out as true, so the clear button is allowed unless a binding turns it
+        /// The default is true, so the clear button is allowed unless a binding turns it
         /// off.
         /// </summary>
         public static readonly BindableProperty IsClearButtonEnabledProperty = BindableProperty.Create(

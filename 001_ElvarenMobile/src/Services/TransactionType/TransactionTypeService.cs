@@ -52,8 +52,8 @@ namespace Elvaren.Mobile.Services.TransactionType
                 return types;
             }
 
-            // Only isLimited reaches the server here. elementId affects the key and isLimited but
-            // is not sent.
+            // Only isLimited reaches the server here. elementId affects only the key and is not
+            // sent.
             var requestParameters = new OwnerRequestParameters { IsLimited = isLimited };
 
             var transactionTypes = await ExecuteQueryAsync(

@@ -3,7 +3,7 @@ using Elvaren.Mobile.Resources;
 namespace Elvaren.Mobile.Controls.Components.Validations
 {
     /// <summary>
-    /// No value passes; a value passes when its text has at most the given length.
+    /// A missing value passes; a value passes when its text has at most the given length.
     /// </summary>
     public class IsMaxLengthRule : IValidationRule
     {
