@@ -1,9 +1,7 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace Elvaren.Mobile.Styles
 {
-    [XamlFilePath("Resources\\Styles\\CommonStyle.xaml")]
     public partial class CommonStyle : ResourceDictionary
     {
         public CommonStyle()

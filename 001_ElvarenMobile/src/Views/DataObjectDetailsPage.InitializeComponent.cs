@@ -18,7 +18,6 @@ namespace Elvaren.Mobile.Views
         private Frame services;
         private BottomSheetControl Sheet;
 
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void InitializeComponent()
         {
             var resources = new ResourceDictionary();
